@@ -58,7 +58,6 @@ namespace KollectivXbox360
         #region bloom
         Effect bloomatic;
         RenderTarget2D rTarg, bloomTarg;
-        DepthStencilBuffer customBuffer;
         #endregion
         
         //Positioning and Scaling
@@ -329,11 +328,9 @@ namespace KollectivXbox360
             pCursorSystem.Emitter.PositionData.Position = Vector3.Zero;
 
             //shader//                            
-            rTarg = new RenderTarget2D(ScreenManager.GraphicsDevice, 2048, 2048, 0, SurfaceFormat.Color, RenderTargetUsage.PreserveContents);
-            bloomTarg = new RenderTarget2D(ScreenManager.GraphicsDevice, 256, 256, 0, SurfaceFormat.Color);
+            rTarg = new RenderTarget2D(ScreenManager.GraphicsDevice, 2048, 2048, false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8, 0, RenderTargetUsage.PreserveContents);
+            bloomTarg = new RenderTarget2D(ScreenManager.GraphicsDevice, 256, 256, false, SurfaceFormat.Color, DepthFormat.None);
             bloomatic = content.Load<Effect>("Effects/bloomatic");
-            customBuffer = new DepthStencilBuffer(ScreenManager.GraphicsDevice, 2048, 2048, DepthFormat.Depth24Stencil8, MultiSampleType.None, 0);
-            ScreenManager.GraphicsDevice.DepthStencilBuffer = customBuffer;                       
             blurredPausePage = new Texture2D(ScreenManager.GraphicsDevice, 256, 256);
 
             trialOver = content.Load<Texture2D>("textures/backgrounds/trialover");
@@ -2840,7 +2837,7 @@ namespace KollectivXbox360
 
             if (currentState == GameState.StatePausing && AlreadyBlurred == false)
             {
-                ScreenManager.GraphicsDevice.SetRenderTarget(0, rTarg);
+                ScreenManager.GraphicsDevice.SetRenderTarget(rTarg);
             }
 
             spriteBatch.Begin();
@@ -3296,33 +3293,30 @@ namespace KollectivXbox360
 
                         spriteBatch.End();
 
-                        ScreenManager.GraphicsDevice.SetRenderTarget(0, bloomTarg);
+                        ScreenManager.GraphicsDevice.SetRenderTarget(bloomTarg);
                         ScreenManager.GraphicsDevice.Clear(Color.Black);
                         bloomatic.Parameters["mag"].SetValue(0.0069f);
                         bloomatic.Parameters["alpha"].SetValue((float)(Math.Cos((double)0) * .5 + .5));
                         bloomatic.Parameters["hirange"].SetValue(false);
-                        bloomatic.Begin();
 
-                        spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.SaveState);
+                        spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque);
                         EffectPass e = bloomatic.CurrentTechnique.Passes[0];
-                        e.Begin();
-                        spriteBatch.Draw(rTarg.GetTexture(), new Rectangle(0, 0, 256, 256), new Rectangle(00, 00, 1280, 720), Color.White);
-                        e.End();
+                        e.Apply();
+                        spriteBatch.Draw(rTarg, new Rectangle(0, 0, 256, 256), new Rectangle(00, 00, 1280, 720), Color.White);
                         spriteBatch.End();
 
-                        bloomatic.End();
-                        ScreenManager.GraphicsDevice.SetRenderTarget(0, null);
+                        ScreenManager.GraphicsDevice.SetRenderTarget(null);
 
                         spriteBatch.Begin();
-                        spriteBatch.Draw(rTarg.GetTexture(), new Rectangle(0, 0, 1280, 720), new Rectangle(00, 00, 1280, 720), Color.White);
+                        spriteBatch.Draw(rTarg, new Rectangle(0, 0, 1280, 720), new Rectangle(00, 00, 1280, 720), Color.White);
                         spriteBatch.End();
 
-                        spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
-                        spriteBatch.Draw(bloomTarg.GetTexture(), new Rectangle(0, 0, 1280, 720), Color.White);
+                        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
+                        spriteBatch.Draw(bloomTarg, new Rectangle(0, 0, 1280, 720), Color.White);
 
                         pausePass = true;
                         AlreadyBlurred = true;
-                        blurredPausePage = bloomTarg.GetTexture();
+                        blurredPausePage = bloomTarg;
                         #endregion
                     }
                     else

@@ -240,7 +240,7 @@ namespace KollectivXbox360
 					//this is the buy from one
 					case 0:
 						if (ScreenManager.IsTrialMode()) {
-						ScreenManager.AddScreen(new PurchasePopUpScreen(ScreenManager.gameSettings.selPlayerIndex), playerIndex); 
+						ScreenManager.AddScreen(new PurchasePopUpScreen((PlayerIndex)ScreenManager.gameSettings.selPlayerIndex), playerIndex); 
 					}	
 						break;
 					//this is the help 

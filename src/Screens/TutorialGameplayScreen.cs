@@ -63,7 +63,6 @@ namespace KollectivXbox360
         Effect bloomatic;
         RenderTarget2D rTarg;
         RenderTarget2D bloomTarg;
-        DepthStencilBuffer customBuffer;
 
         private int pointsPositionOne = 0;
         private int pointsPositionTwo = 0;
@@ -416,12 +415,10 @@ namespace KollectivXbox360
             pCursorSystem.Enabled = true;
             pCursorSystem.Emitter.PositionData.Position = Vector3.Zero;
 
-            rTarg = new RenderTarget2D(this.ScreenManager.GraphicsDevice, 2048, 2048, 0, SurfaceFormat.Color, RenderTargetUsage.PreserveContents);
-            bloomTarg = new RenderTarget2D(this.ScreenManager.GraphicsDevice, 256, 256, 0, SurfaceFormat.Color);
+            rTarg = new RenderTarget2D(this.ScreenManager.GraphicsDevice, 2048, 2048, false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8, 0, RenderTargetUsage.PreserveContents);
+            bloomTarg = new RenderTarget2D(this.ScreenManager.GraphicsDevice, 256, 256, false, SurfaceFormat.Color, DepthFormat.None);
             bloomatic = content.Load<Effect>("Effects/bloomatic");
 
-            customBuffer = new DepthStencilBuffer(this.ScreenManager.GraphicsDevice, 2048, 2048, DepthFormat.Depth24Stencil8, MultiSampleType.None, 0);
-            this.ScreenManager.GraphicsDevice.DepthStencilBuffer = customBuffer;
 
             blurredPausePage = new Texture2D(this.ScreenManager.GraphicsDevice, 256, 256);
 
@@ -3496,7 +3493,7 @@ namespace KollectivXbox360
 
             if (currentState == GameState.StatePausing && !AlreadyBlurred)
             {
-                this.ScreenManager.GraphicsDevice.SetRenderTarget(0, rTarg);
+                this.ScreenManager.GraphicsDevice.SetRenderTarget(rTarg);
             }
 
             spriteBatch.Begin();
@@ -3958,36 +3955,33 @@ namespace KollectivXbox360
                         spriteBatch.End();
 
                         #region pause overlay methods
-                        this.ScreenManager.GraphicsDevice.SetRenderTarget(0, bloomTarg);
+                        this.ScreenManager.GraphicsDevice.SetRenderTarget(bloomTarg);
                         this.ScreenManager.GraphicsDevice.Clear(Color.Black);
                         this.bloomatic.Parameters["mag"].SetValue(0.0069f);
                         this.bloomatic.Parameters["alpha"].SetValue((float)(Math.Cos(0) * 0.5 + 0.5));
                         this.bloomatic.Parameters["hirange"].SetValue(false);
 
-                        this.bloomatic.Begin();
 
-                        spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+                        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, null, null, null, this.bloomatic);
 
                         EffectPass currentPass = this.bloomatic.CurrentTechnique.Passes[0];
-                        currentPass.Begin();
+                        currentPass.Apply();
 
-                        spriteBatch.Draw(this.rTarg.GetTexture(), new Rectangle(0, 0, 256, 256), new Rectangle(0, 0, 1280, 720), Color.White);
+                        spriteBatch.Draw(this.rTarg, new Rectangle(0, 0, 256, 256), new Rectangle(0, 0, 1280, 720), Color.White);
 
-                        currentPass.End();
                         spriteBatch.End();
 
-                        this.bloomatic.End();
-                        this.ScreenManager.GraphicsDevice.SetRenderTarget(0, null);
+                        this.ScreenManager.GraphicsDevice.SetRenderTarget(null);
                         spriteBatch.Begin();
-                        spriteBatch.Draw(this.rTarg.GetTexture(), new Rectangle(0, 0, 1280, 720), new Rectangle(0, 0, 1280, 720), Color.White);
+                        spriteBatch.Draw(this.rTarg, new Rectangle(0, 0, 1280, 720), new Rectangle(0, 0, 1280, 720), Color.White);
 
                         spriteBatch.End();
-                        spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
-                        spriteBatch.Draw(this.bloomTarg.GetTexture(), new Rectangle(0, 0, 1280, 720), Color.White);
+                        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
+                        spriteBatch.Draw(this.bloomTarg, new Rectangle(0, 0, 1280, 720), Color.White);
 
                         this.pausePass = true;
                         this.AlreadyBlurred = true;
-                        blurredPausePage = this.bloomTarg.GetTexture();
+                        blurredPausePage = this.bloomTarg;
                         #endregion
                     }
                     else

@@ -477,10 +477,10 @@ namespace KollectivXbox360
             if (menuMoving == true)
             {
                 offset = optionFont.MeasureString(options[menuOptionToFade]) / 2f;
-                spriteBatch.DrawString(optionFont, options[menuOptionToFade], new Vector2((int)(oldOptionPosition.X), (int)(oldOptionPosition.Y)), new Color(70, 135, 180, (byte)oldOptionAlpha), 0f, offset, oldOptionScale, SpriteEffects.None, 1f);
+                spriteBatch.DrawString(optionFont, options[menuOptionToFade], new Vector2((int)(oldOptionPosition.X), (int)(oldOptionPosition.Y)), new Color((byte)70, (byte)135, (byte)180, (byte)oldOptionAlpha), 0f, offset, oldOptionScale, SpriteEffects.None, 1f);
             }
             offset = optionFont.MeasureString(options[currentOption]) / 2f;
-            spriteBatch.DrawString(optionFont, options[currentOption], new Vector2((int)(optionPosition.X), (int)(optionPosition.Y)), new Color(70, 135, 180, (byte)optionAlpha), 0f, offset, optionScale, SpriteEffects.None, 1f);
+            spriteBatch.DrawString(optionFont, options[currentOption], new Vector2((int)(optionPosition.X), (int)(optionPosition.Y)), new Color((byte)70, (byte)135, (byte)180, (byte)optionAlpha), 0f, offset, optionScale, SpriteEffects.None, 1f);
             offset = descrFont.MeasureString(descr[currentOption]) / 2f;
             spriteBatch.DrawString(descrFont, descr[currentOption], new Vector2(605f, 480f), new Color(32,32,32), 0f, new Vector2((int)offset.X, (int)offset.Y), 1f, SpriteEffects.None, 1f);
             if (IsActive)

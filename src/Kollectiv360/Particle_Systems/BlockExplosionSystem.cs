@@ -75,4 +75,13 @@ namespace DPSF.ParticleSystems
             Emitter.ParticlesPerSecond = iNumberToAdd;
         }
     }
+
+    // The gameplay screens' second system of the same kind, under the name BlockExplosionSystem gives itself
+    class BlockTransformSystem : BlockExplosionSystem
+    {
+        public BlockTransformSystem(Game cGame)
+            : base(cGame)
+        {
+        }
+    }
 }

@@ -214,7 +214,7 @@ namespace KollectivXbox360
 
 		void GrabCurrentSettings()
 		{
-            GameModes gameMode = ScreenManager.gameSettings.gameMode;
+            int gameMode = ScreenManager.gameSettings.gameMode;
 
             if (curSelection == 1)
             { // slideSensitivity
@@ -271,7 +271,7 @@ namespace KollectivXbox360
 			ScreenManager.gameSettings.fxVolume = 1.0f;
 			ScreenManager.gameSettings.voiceVolume = 1.0f;
 			ScreenManager.gameSettings.lineLocking = true;
-            ScreenManager.gameSettings.gameMode = GameModes.Classic;
+            ScreenManager.gameSettings.gameMode = 0;
             ScreenManager.gameSettings.gameDifficulty = 1;
             ScreenManager.gameSettings.cursorSpeed = 1;	// 0 = slower; 1 = normal; 2 = faster
             ScreenManager.gameSettings.slideSensitivity = 1;
@@ -776,7 +776,7 @@ namespace KollectivXbox360
 
                 sb.DrawString(optionFont, options[menuOptionToFade], 
 					new Vector2((int)oldOptionPosition.X, (int)oldOptionPosition.Y),
-					new Color(70, 135, 180, (byte)oldOptionAlpha),
+					new Color((byte)70, (byte)135, (byte)180, (byte)oldOptionAlpha),
                     0,
                     tempM,
                     oldOptionScale, 
@@ -787,7 +787,7 @@ namespace KollectivXbox360
 
 			sb.DrawString(optionFont, options[currentOption],
 				new Vector2((int)optionPosition.X, (int)optionPosition.Y),
-                new Color(70, 135, 180, (byte)optionAlpha),
+                new Color((byte)70, (byte)135, (byte)180, (byte)optionAlpha),
                 0,
                 tempM,
                 optionScale,

@@ -290,7 +290,7 @@ namespace KollectivXbox360
 
             spriteBatch.End();
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
             foreach (MenuBlock x in blox)
             {

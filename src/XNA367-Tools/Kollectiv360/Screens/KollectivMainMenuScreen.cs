@@ -143,12 +143,12 @@ namespace KollectivXbox360
 
             if (storageDeviceSetup)
             {
-                if (input.IsMenuRight(KollectivXbox360.ScreenManager.gameSettings.selPlayerIndex))
+                if (input.IsMenuRight((PlayerIndex)KollectivXbox360.ScreenManager.gameSettings.selPlayerIndex))
                 {
                     moveDir = 1;
                     curStep = 2;
                 }
-                if (input.IsMenuLeft(KollectivXbox360.ScreenManager.gameSettings.selPlayerIndex))
+                if (input.IsMenuLeft((PlayerIndex)KollectivXbox360.ScreenManager.gameSettings.selPlayerIndex))
                 {
                     moveDir = -1;
                     curStep = 2;

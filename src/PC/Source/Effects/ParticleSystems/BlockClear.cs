@@ -103,4 +103,13 @@ namespace DPSF.ParticleSystems
         #region Private Functions
         #endregion
     } // pressStartClear
+
+    // The gameplay screens' name for the BlockClear particle system
+    internal class BlockClearSystem : pressStartClear
+    {
+        public BlockClearSystem(Microsoft.Xna.Framework.Game cGame)
+            : base(cGame)
+        {
+        }
+    }
 }
