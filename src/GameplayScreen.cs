@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Collections.Generic;
+using System.Linq;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -1907,7 +1908,7 @@ namespace KollectivXbox360
                             }
                         }
 
-                        _blocklist.ForEach(b =>
+                        _blocklist.ToList().ForEach(b =>
                         {
                             bool kill = false;
                             px = (int)b.GetBlockPosition().X;

@@ -1,6 +1,7 @@
 #region Using Statements
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -182,7 +183,7 @@ namespace KollectivXbox360
 
 					menuDistanceMoved += movingSpeed;
 					if (menuDistanceMoved >= blockWidth / 2) {
-						menuBlockList.ForEach(b =>
+						menuBlockList.ToList().ForEach(b =>
 						{
 							if (menuMovingDirection == -1) {
 								if (b.blockPosition.X <= basePos - blockWidth / 2) {

@@ -2,6 +2,7 @@
 using KollectivXbox360;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Xml.Serialization;
 using System.Threading;
@@ -2889,7 +2890,7 @@ namespace KollectivXbox360
                             labelPlaying = false;
                         }
 
-                        this._blocklist.ForEach((Action<Block>)delegate(Block b)
+                        this._blocklist.ToList().ForEach((Action<Block>)delegate(Block b)
                         {
                             bool killer = false;
 

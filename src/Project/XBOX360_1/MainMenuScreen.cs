@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System.Collections.Generic;
+using System.Linq;
 #endregion
 
 namespace KollectivXbox360
@@ -221,7 +222,7 @@ namespace KollectivXbox360
 
                     if (menuDistanceMoved >= blockWidth / 2) //Wrap it up!
                     {
-                        menuBlockList.ForEach(b =>
+                        menuBlockList.ToList().ForEach(b =>
                         {
                             if (menuMovingDirection == -1) //Wrapping left
                             {
