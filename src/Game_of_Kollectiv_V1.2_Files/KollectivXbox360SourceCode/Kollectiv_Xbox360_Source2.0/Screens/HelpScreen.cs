@@ -94,6 +94,7 @@ namespace KollectivXbox360
         #region Initialization
         public HelpScreen()
         {
+            IsPopup = true;
             TransitionOnTime = TimeSpan.FromSeconds(0.5);
             TransitionOffTime = TimeSpan.FromSeconds(0.0);
         }
