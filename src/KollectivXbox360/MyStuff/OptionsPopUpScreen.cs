@@ -675,6 +675,7 @@ namespace KollectivXbox360
 
 				if (input.IsMenuCancel((PlayerIndex)myPlayerIndex, out playerIndex))
 				{
+					ScreenManager.gameSettings.musicVolume = origVolume;
 					ScreenManager.PlayError();
 					ExitScreen();
 				}
