@@ -26,8 +26,6 @@ namespace KollectivXbox360
 
         ContentManager content;
         Texture2D optionsBackground;
-        Texture2D button_a;
-        Texture2D button_b;
 
         SpriteFont titleFont;
         SpriteFont descrFont;
@@ -67,8 +65,6 @@ namespace KollectivXbox360
             titleFont = content.Load<SpriteFont>("spritefonts/gamemiramonte26");
             descrFont = content.Load<SpriteFont>("spritefonts/miramonte18");
 
-            button_a = content.Load<Texture2D>("textures/controller/button_a");
-            button_b = content.Load<Texture2D>("textures/controller/button_b");
         }
 
         public override void UnloadContent()
@@ -181,10 +177,10 @@ namespace KollectivXbox360
 
             if (IsActive)
             {
-                spriteBatch.Draw(button_a, new Vector2(240, 510), Color.White);
+                spriteBatch.Draw(ScreenManager.button_a, new Vector2(240, 510), Color.White);
                 spriteBatch.DrawString(titleFont, "Select", new Vector2(300, 525), Color.Black);
 
-                spriteBatch.Draw(button_b, new Vector2(515, 510), Color.White);
+                spriteBatch.Draw(ScreenManager.button_b, new Vector2(515, 510), Color.White);
                 spriteBatch.DrawString(titleFont, "Back", new Vector2(575, 525), Color.Black);
             }
 

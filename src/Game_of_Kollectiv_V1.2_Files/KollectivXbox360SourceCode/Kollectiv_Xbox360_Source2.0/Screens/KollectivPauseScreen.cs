@@ -22,8 +22,6 @@ namespace KollectivXbox360
         #region Fields
         ContentManager content;
         Texture2D pauseBackground;
-        Texture2D button_a;
-        Texture2D button_b;
 
         SpriteFont titleFont;
         SpriteFont optionFont;
@@ -52,8 +50,6 @@ namespace KollectivXbox360
             optionFont = content.Load<SpriteFont>("spritefonts/stentiga48");
             descrFont = content.Load<SpriteFont>("spritefonts/miramonte18");
 
-            button_a = content.Load<Texture2D>("textures/controller/button_a");
-            button_b = content.Load<Texture2D>("textures/controller/button_b");
         }
 
         public override void UnloadContent()
@@ -135,10 +131,10 @@ namespace KollectivXbox360
 
             if (IsActive)
             {
-                spriteBatch.Draw(button_a, new Vector2(240, 510), Color.White);
+                spriteBatch.Draw(ScreenManager.button_a, new Vector2(240, 510), Color.White);
                 spriteBatch.DrawString(titleFont, "Select", new Vector2(300, 525), Color.Black);
 
-                spriteBatch.Draw(button_b, new Vector2(515, 510), Color.White);
+                spriteBatch.Draw(ScreenManager.button_b, new Vector2(515, 510), Color.White);
                 spriteBatch.DrawString(titleFont, "Resume", new Vector2(575, 525), Color.Black);
             }
 

@@ -23,8 +23,6 @@ namespace KollectivXbox360
         #region Fields
         ContentManager content;
         Texture2D purchaseBackground;
-        Texture2D aButton;
-        Texture2D bButton;
 
         SpriteFont titleFont;
         SpriteFont descrFont;
@@ -58,8 +56,6 @@ namespace KollectivXbox360
             titleFont = content.Load<SpriteFont>("spritefonts/gamemiramonte26");
             descrFont = content.Load<SpriteFont>("spritefonts/miramonte18");
 
-            aButton = content.Load<Texture2D>("textures/controller/button_a");
-            bButton = content.Load<Texture2D>("textures/controller/button_b");
         }
 
         public override void UnloadContent()
@@ -127,9 +123,9 @@ namespace KollectivXbox360
                     linePosition.Y += 10;
             }
 
-            spriteBatch.Draw(aButton, new Vector2(240, 510), Color.White);
+            spriteBatch.Draw(ScreenManager.button_a, new Vector2(240, 510), Color.White);
             spriteBatch.DrawString(titleFont, "Buy Now", new Vector2(300, 525), Color.Black);
-            spriteBatch.Draw(bButton, new Vector2(515, 510), Color.White);
+            spriteBatch.Draw(ScreenManager.button_b, new Vector2(515, 510), Color.White);
             spriteBatch.DrawString(titleFont, "Back", new Vector2(575, 525), Color.Black);
 
             spriteBatch.End();
