@@ -65,14 +65,19 @@ namespace Kollectiv.Tests
         {
             if (Directory.Exists(StorageFolder))
                 Directory.Delete(StorageFolder, true);
-            foreach (GameScreen screen in Screens.GetScreens())
-                Screens.RemoveScreen(screen);
+            ClearScreens();
             ScreenManager.gameSettings = new Gamesettings();
             Guide.IsTrialMode = true;
             MainMenuScreen.RefreshNeeded = false;
             Release();
             Screens.AddScreen(new BackgroundScreen(), null);
             Screens.AddScreen(new StartScreen(), null);
+        }
+
+        internal void ClearScreens()
+        {
+            foreach (GameScreen screen in Screens.GetScreens())
+                Screens.RemoveScreen(screen);
         }
 
         /// <summary>

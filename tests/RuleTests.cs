@@ -19,8 +19,7 @@ namespace Kollectiv.Tests
         /// </summary>
         internal static T Alone<T>(GameHarness game, T screen) where T : GameScreen
         {
-            foreach (GameScreen s in game.Screens.GetScreens())
-                game.Screens.RemoveScreen(s);
+            game.ClearScreens();
             if (!game.Screens.StorageDeviceSetup)
                 game.Screens.SetUpStorageDevice();
             game.Screens.AddScreen(screen, PlayerIndex.One);

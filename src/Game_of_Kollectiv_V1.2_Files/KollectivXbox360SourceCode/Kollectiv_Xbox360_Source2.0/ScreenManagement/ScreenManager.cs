@@ -270,20 +270,20 @@ namespace KollectivXbox360
             voice.Volume = gameSettings.voiceVolume;
         }
 
-        void Play(SoundEffectInstance sound)
+        void Play(SoundEffectInstance sound, float volume)
         {
-            UpdateAudioVolumes();
+            sound.Volume = volume;
             sound.Stop();
             sound.Play();
         }
 
-        public void PlayMenuSelect() { Play(menuSelect); }
-        public void PlayMenuPing() { Play(menuPing); }
-        public void PlayError() { Play(error); }
-        public void PlayShimmer() { Play(shimmer); }
-        public void PlayExplosion() { Play(explosion); }
-        public void PlayClusterExplosion() { Play(clusterExplosion); }
-        public void PlayVoice() { Play(voice); }
+        public void PlayMenuSelect() { Play(menuSelect, gameSettings.fxVolume); }
+        public void PlayMenuPing() { Play(menuPing, gameSettings.fxVolume); }
+        public void PlayError() { Play(error, gameSettings.fxVolume); }
+        public void PlayShimmer() { Play(shimmer, gameSettings.fxVolume); }
+        public void PlayExplosion() { Play(explosion, gameSettings.fxVolume); }
+        public void PlayClusterExplosion() { Play(clusterExplosion, gameSettings.fxVolume); }
+        public void PlayVoice() { Play(voice, gameSettings.voiceVolume); }
         #endregion
     }
     #endregion
