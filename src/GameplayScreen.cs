@@ -791,6 +791,10 @@ namespace KollectivXbox360
                 }
             }
 
+            // no coloured block in the play field: nothing to change
+            if (location == 0)
+                return;
+
             for (int i = 0; i < GridSize; i++)
             {
                 for (int j = 0; j < GridSize; j++)
@@ -2236,7 +2240,9 @@ namespace KollectivXbox360
                                 mouseDragYLock = false;
                                 gamePadButtonTwoPressed = false;
                                 dragging = false;
-                                SelectionLineEnabled = false;                                
+                                SelectionLineEnabled = false;
+                                lockXPos = 0;
+                                lockYPos = 0;
                             }
                         }
 

@@ -58,8 +58,8 @@ namespace Kollectiv.Tests
         }
 
         /// <summary>
-        /// Back to the start of the game: settings as new, trial as unpaid, an empty storage
-        /// device, the first two screens.
+        /// Back to the start of the game: settings as new, trial as unpaid, the Guide closed, an
+        /// empty storage device, the first two screens.
         /// </summary>
         internal void Restart()
         {
@@ -68,6 +68,7 @@ namespace Kollectiv.Tests
             ClearScreens();
             ScreenManager.gameSettings = new Gamesettings();
             Guide.IsTrialMode = true;
+            Guide.IsVisible = false;
             MainMenuScreen.RefreshNeeded = false;
             Release();
             Screens.AddScreen(new BackgroundScreen(), null);

@@ -138,9 +138,13 @@ namespace Kollectiv.Tests
             Assert.Same(menu, game.TopScreen);
 
             game.Press(PlayerIndex.One, Buttons.A);
-            Guide.IsTrialMode = false;                                            // bought on the marketplace
+            Guide.IsVisible = true;                                               // the marketplace opens
             game.Press(PlayerIndex.One, Buttons.A);
-            game.Run(0);
+            Assert.IsType<PurchasePopUpScreen>(game.TopScreen);                   // the offer waits for it
+            Guide.IsTrialMode = false;                                            // bought there
+            Guide.IsVisible = false;
+            game.Run(0);                                                          // the offer closes
+            game.Run(0);                                                          // the menu refreshes
             IEnumerable<int> blocks = GameHarness.Get<List<bmainMenuBlock>>(menu, "menuBlockList").Select(b => b.blockID);
             Assert.Contains(5, blocks);
             Assert.DoesNotContain(0, blocks);

@@ -1,6 +1,7 @@
-// The rules the jobs rest on, in the gameplay: matching and clearing with the score, the level
-// and the play field size, and the trial limit. Each test drives the real GameplayScreen on the
-// game's ScreenManager; the grid and counters it keeps private are reached by reflection.
+// The rules the jobs rest on, in the gameplay: matching and clearing with the score, the
+// randomizer, the level and the play field size, and the trial limit. Each test drives the real
+// GameplayScreen on the game's ScreenManager; the grid and counters it keeps private are reached
+// by reflection.
 using System;
 using System.Linq;
 using KollectivXbox360;
@@ -113,6 +114,19 @@ namespace Kollectiv.Tests
             game.Run(0);
             Assert.Equal(5, Grid(play)[8, 7]);
             Assert.Equal(score, Int(play, "_score"));
+        }
+
+        [Fact]
+        public void TheRandomizerOnAFieldWithNoColouredBlockChangesNoCell()
+        {
+            GameplayScreen play = Play(1, State.StatePlaying);
+            int[,] grid = Grid(play);
+            for (int x = 7; x <= 10; x++)
+                for (int y = 7; y <= 10; y++)
+                    grid[x, y] = Empty;
+            int[] before = grid.Cast<int>().ToArray();
+            GameHarness.Call(play, "ChangeOnlyACertainColor");
+            Assert.Equal(before, grid.Cast<int>().ToArray());
         }
 
         [Fact]

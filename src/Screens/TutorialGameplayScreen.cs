@@ -1122,6 +1122,10 @@ namespace KollectivXbox360
                 }
             }
 
+            // no coloured block in the play field: nothing to change
+            if (clrToKeep == 0)
+                return;
+
             for (int x = 0; x < GridSize; x++)
             {
                 for (int y = 0; y < GridSize; y++)
@@ -2571,6 +2575,9 @@ namespace KollectivXbox360
                                 gamePadButtonTwoPressed = false;
                                 dragging = false;
                                 SelectionLineEnabled = false;
+
+                                lockXPos = 0;
+                                lockYPos = 0;
                             }
 
                             if (gamePadButtonOnePressed || gamePadButtonTwoPressed)

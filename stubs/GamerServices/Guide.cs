@@ -1,7 +1,8 @@
 // Stand-in for Xbox Live's Guide (Microsoft.Xna.Framework.GamerServices), which MonoGame lacks.
 // Xbox Live is a sign-in and billing service that cannot be had here: nobody is signed in, the
-// marketplace never sells, and the trial flag answers unpaid to every player. Only a test's own
-// call may set it to paid. The storage device selector hands back the storage stand-in at once.
+// marketplace never sells nor shows (the Guide is never visible), and the trial flag answers
+// unpaid to every player. Only a test's own call may set it to paid or the Guide to visible.
+// The storage device selector hands back the storage stand-in at once.
 using System;
 using System.Threading;
 using Microsoft.Xna.Framework.Storage;
@@ -20,6 +21,11 @@ namespace Microsoft.Xna.Framework.GamerServices
             get { return isTrialMode; }
             internal set { isTrialMode = value; }
         }
+
+        /// <summary>
+        /// True while the Guide (the marketplace) is shown over the game. The setter is for tests only.
+        /// </summary>
+        public static bool IsVisible { get; internal set; }
 
         /// <summary>
         /// Opening the marketplace buys nothing here: the trial flag stays as it is.

@@ -15,8 +15,9 @@ namespace KollectivXbox360
 {
     #region PurchasePopUpScreen
     /// <summary>
-    /// Offers the full version: A opens the marketplace, B goes back. Still unpaid afterwards, it
-    /// hands on to PopupFailToBuyScreen; paid, the main menu refreshes to show High Scores.
+    /// Offers the full version: A opens the marketplace, B goes back. Once the marketplace has
+    /// closed, still unpaid, it hands on to PopupFailToBuyScreen; paid, the main menu refreshes
+    /// to show High Scores.
     /// </summary>
     class PurchasePopUpScreen : GameScreen
     {
@@ -29,6 +30,9 @@ namespace KollectivXbox360
 
         // the player the marketplace is shown for
         PlayerIndex player;
+
+        // the marketplace is open; what it sold is known when the Guide closes
+        bool marketplaceShown;
 
         string[] lines =
         {
@@ -64,6 +68,30 @@ namespace KollectivXbox360
         }
         #endregion
 
+        #region Update
+        public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+        {
+            base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
+
+            if (marketplaceShown && !Guide.IsVisible)
+            {
+                marketplaceShown = false;
+                ExitScreen();
+
+                if (ScreenManager.IsTrialMode())
+                {
+                    // not bought: say so
+                    ScreenManager.AddScreen(new PopupFailToBuyScreen(), (PlayerIndex)ScreenManager.gameSettings.selPlayerIndex);
+                }
+                else
+                {
+                    // bought: the menu shows High Scores instead of Buy
+                    MainMenuScreen.RefreshNeeded = true;
+                }
+            }
+        }
+        #endregion
+
         #region Input
         /// <summary>
         /// Select opens the marketplace, cancel goes back to the menu.
@@ -81,19 +109,7 @@ namespace KollectivXbox360
                 ScreenManager.PlayMenuSelect();
 
                 Guide.ShowMarketplace(player);
-
-                ExitScreen();
-
-                if (ScreenManager.IsTrialMode())
-                {
-                    // not bought: say so
-                    ScreenManager.AddScreen(new PopupFailToBuyScreen(), selPlayerIndex);
-                }
-                else
-                {
-                    // bought: the menu shows High Scores instead of Buy
-                    MainMenuScreen.RefreshNeeded = true;
-                }
+                marketplaceShown = true;
             }
             else if (input.IsMenuCancel(selPlayerIndex, out playerIndex))
             {
