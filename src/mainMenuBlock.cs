@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Input;
 
 namespace KollectivXbox360
 {
-    public class amainMenuBlock
+    public class mainMenuBlock
     {
         public Vector2 blockPosition { get; set; }
         public int blockID { get; set; }
@@ -25,7 +25,7 @@ namespace KollectivXbox360
         
         public int blockScalingDirection { get; set; }
 
-        public amainMenuBlock(Vector2 pos, int id, Texture2D texture, bool selected)
+        public mainMenuBlock(Vector2 pos, int id, Texture2D texture, bool selected)
         {
             blockPosition = pos;
             blockID = id;

@@ -145,7 +145,7 @@ namespace Kollectiv.Tests
             Guide.IsVisible = false;
             game.Run(0);                                                          // the offer closes
             game.Run(0);                                                          // the menu refreshes
-            IEnumerable<int> blocks = GameHarness.Get<List<bmainMenuBlock>>(menu, "menuBlockList").Select(b => b.blockID);
+            IEnumerable<int> blocks = GameHarness.Get<List<mainMenuBlock>>(menu, "menuBlockList").Select(b => b.blockID);
             Assert.Contains(5, blocks);
             Assert.DoesNotContain(0, blocks);
         }

@@ -28,7 +28,7 @@ namespace KollectivXbox360
 
         Microsoft.Xna.Framework.GameTime gameTime;
 
-        List<bmainMenuBlock> menuBlockList = new List<bmainMenuBlock>();
+        List<mainMenuBlock> menuBlockList = new List<mainMenuBlock>();
 
         bool menuMoving;
         int menuMovingDirection; //1 left (grow the right + 1), -1 right (grow the left+1)
@@ -68,14 +68,14 @@ namespace KollectivXbox360
                 ScreenManager.SetUpStorageDevice();
 
             if (ScreenManager.IsTrialMode() == true) //Check to see if the game is still a trial, otherwise, don't bother
-                menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos, 338), 0, content.Load<Texture2D>("textures/menu/lgbuy"), false));
+                menuBlockList.Add(new mainMenuBlock(new Vector2(basePos, 338), 0, content.Load<Texture2D>("textures/menu/lgbuy"), false));
             else
-                menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos, 338), 5, content.Load<Texture2D>("textures/menu/lghigh"), false));
+                menuBlockList.Add(new mainMenuBlock(new Vector2(basePos, 338), 5, content.Load<Texture2D>("textures/menu/lghigh"), false));
 
-            menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos + blockWidth / 2, 338), 1, content.Load<Texture2D>("textures/menu/lghelp"), false));
-            menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos + (blockWidth / 2) * 2, 338), 2, content.Load<Texture2D>("textures/menu/lgplay"), true));
-            menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos + (blockWidth / 2) * 3, 338), 3, content.Load<Texture2D>("textures/menu/lgoptions"), false));
-            menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos + (blockWidth / 2) * 4, 338), 4, content.Load<Texture2D>("textures/menu/lgexit"), false));
+            menuBlockList.Add(new mainMenuBlock(new Vector2(basePos + blockWidth / 2, 338), 1, content.Load<Texture2D>("textures/menu/lghelp"), false));
+            menuBlockList.Add(new mainMenuBlock(new Vector2(basePos + (blockWidth / 2) * 2, 338), 2, content.Load<Texture2D>("textures/menu/lgplay"), true));
+            menuBlockList.Add(new mainMenuBlock(new Vector2(basePos + (blockWidth / 2) * 3, 338), 3, content.Load<Texture2D>("textures/menu/lgoptions"), false));
+            menuBlockList.Add(new mainMenuBlock(new Vector2(basePos + (blockWidth / 2) * 4, 338), 4, content.Load<Texture2D>("textures/menu/lgexit"), false));
 
             blockIdTextureNames[0] = "buy";
             blockIdTextureNames[1] = "help";
@@ -112,14 +112,14 @@ namespace KollectivXbox360
             this.menuBlockList.Clear();
 
             if (ScreenManager.IsTrialMode() == true) //Check to see if the game is still a trial, otherwise, don't bother
-                menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos, 338), 0, content.Load<Texture2D>("textures/menu/lgbuy"), false));
+                menuBlockList.Add(new mainMenuBlock(new Vector2(basePos, 338), 0, content.Load<Texture2D>("textures/menu/lgbuy"), false));
             else
-                menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos, 338), 5, content.Load<Texture2D>("textures/menu/lghigh"), false));
+                menuBlockList.Add(new mainMenuBlock(new Vector2(basePos, 338), 5, content.Load<Texture2D>("textures/menu/lghigh"), false));
 
-            menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos + blockWidth / 2, 338), 1, content.Load<Texture2D>("textures/menu/lghelp"), false));
-            menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos + (blockWidth / 2) * 2, 338), 2, content.Load<Texture2D>("textures/menu/lgplay"), true));
-            menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos + (blockWidth / 2) * 3, 338), 3, content.Load<Texture2D>("textures/menu/lgoptions"), false));
-            menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos + (blockWidth / 2) * 4, 338), 4, content.Load<Texture2D>("textures/menu/lgexit"), false));
+            menuBlockList.Add(new mainMenuBlock(new Vector2(basePos + blockWidth / 2, 338), 1, content.Load<Texture2D>("textures/menu/lghelp"), false));
+            menuBlockList.Add(new mainMenuBlock(new Vector2(basePos + (blockWidth / 2) * 2, 338), 2, content.Load<Texture2D>("textures/menu/lgplay"), true));
+            menuBlockList.Add(new mainMenuBlock(new Vector2(basePos + (blockWidth / 2) * 3, 338), 3, content.Load<Texture2D>("textures/menu/lgoptions"), false));
+            menuBlockList.Add(new mainMenuBlock(new Vector2(basePos + (blockWidth / 2) * 4, 338), 4, content.Load<Texture2D>("textures/menu/lgexit"), false));
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace KollectivXbox360
                         distanceToMove = 100 - menuDistanceMoved;
 
                     //Move all of the latest blocks
-                    foreach (bmainMenuBlock b in menuBlockList)
+                    foreach (mainMenuBlock b in menuBlockList)
                     {
                         Vector2 newPos = new Vector2(b.blockPosition.X + distanceToMove * menuMovingDirection, b.blockPosition.Y);
                         b.blockPosition = new Vector2(newPos.X, newPos.Y);
@@ -377,7 +377,7 @@ namespace KollectivXbox360
             });
 
             //Create a new block at the far right half-spot (off the screen to the place)
-            menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos + (blockWidth / 2) * 5, 338), menuBlockList[indexToGrab].blockID, menuBlockList[indexToGrab].blockTexture, false));
+            menuBlockList.Add(new mainMenuBlock(new Vector2(basePos + (blockWidth / 2) * 5, 338), menuBlockList[indexToGrab].blockID, menuBlockList[indexToGrab].blockTexture, false));
 
             //Schedule a shrink on the block at the moment
             menuBlockList[indexToShrink].blockScaling = true;
@@ -418,7 +418,7 @@ namespace KollectivXbox360
             //Create a new block at the far left half-spot (off the screen to the place)
             if (indexToShrink > -1 && indexToGrow > -1 && indexToGrab > -1)
             {
-                menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos - blockWidth / 2, 338), menuBlockList[indexToGrab].blockID, menuBlockList[indexToGrab].blockTexture, false));
+                menuBlockList.Add(new mainMenuBlock(new Vector2(basePos - blockWidth / 2, 338), menuBlockList[indexToGrab].blockID, menuBlockList[indexToGrab].blockTexture, false));
 
                 //Schedule a shrink on the block at the moment
                 menuBlockList[indexToShrink].blockScaling = true;
@@ -439,7 +439,7 @@ namespace KollectivXbox360
             spriteBatch.Begin();
 
             //Draw the normal blocks
-            foreach (bmainMenuBlock currBlock in menuBlockList)
+            foreach (mainMenuBlock currBlock in menuBlockList)
             {
                 if (currBlock.blockScaling == false || currBlock.blockScalingDirection != 1)
                 {
@@ -449,7 +449,7 @@ namespace KollectivXbox360
                 }
             }
 
-            foreach (bmainMenuBlock currBlock in menuBlockList)
+            foreach (mainMenuBlock currBlock in menuBlockList)
             {
                 if (currBlock.blockScalingDirection == 1 || (currBlock.blockScale >= 0.75f && currBlock.blockScalingDirection == 0))
                 {

@@ -22,7 +22,7 @@ namespace KollectivXbox360
 		private SpriteFont menuFont;
 		private Texture2D experimentalMenuHeader;
 		private GameTime gameTime;
-		List<bmainMenuBlock> menuBlockList = new List<bmainMenuBlock>();
+		List<mainMenuBlock> menuBlockList = new List<mainMenuBlock>();
 		int blockWidth = 200;
 		int basePos = 338;
 		bool menuMoving = false;
@@ -57,15 +57,15 @@ namespace KollectivXbox360
 			experimentalMenuHeader = content.Load<Texture2D>("textures/backgrounds/experimentalmenu");
 			
 			if (ScreenManager.IsTrialMode()) {
-				menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos, 338), 0, content.Load<Texture2D>("textures/menu/lgbuy"), false));
+				menuBlockList.Add(new mainMenuBlock(new Vector2(basePos, 338), 0, content.Load<Texture2D>("textures/menu/lgbuy"), false));
 			} else {
-				menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos, 338), 5, content.Load<Texture2D>("textures/menu/lghigh"), false));
+				menuBlockList.Add(new mainMenuBlock(new Vector2(basePos, 338), 5, content.Load<Texture2D>("textures/menu/lghigh"), false));
 			}
 			
-			menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos+blockWidth/2,338), 1, content.Load<Texture2D>("textures/menu/lghelp"), false));
-			menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos+blockWidth/2*2,338), 2, content.Load<Texture2D>("textures/menu/lgplay"), true));
-			menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos+blockWidth/2*3,338), 3, content.Load<Texture2D>("textures/menu/lgoptions"), false));
-			menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos+blockWidth/2*4,338), 4, content.Load<Texture2D>("textures/menu/lgexit"), false));
+			menuBlockList.Add(new mainMenuBlock(new Vector2(basePos+blockWidth/2,338), 1, content.Load<Texture2D>("textures/menu/lghelp"), false));
+			menuBlockList.Add(new mainMenuBlock(new Vector2(basePos+blockWidth/2*2,338), 2, content.Load<Texture2D>("textures/menu/lgplay"), true));
+			menuBlockList.Add(new mainMenuBlock(new Vector2(basePos+blockWidth/2*3,338), 3, content.Load<Texture2D>("textures/menu/lgoptions"), false));
+			menuBlockList.Add(new mainMenuBlock(new Vector2(basePos+blockWidth/2*4,338), 4, content.Load<Texture2D>("textures/menu/lgexit"), false));
 
 			blockIdTextureNames[0] = "buy";
 			blockIdTextureNames[1] = "help";
@@ -95,15 +95,15 @@ namespace KollectivXbox360
 			RefreshNeeded = false;
 			menuBlockList.Clear();
 			if (ScreenManager.IsTrialMode()) {
-				menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos, 338), 0, content.Load<Texture2D>("textures/menu/lgbuy"), false));
+				menuBlockList.Add(new mainMenuBlock(new Vector2(basePos, 338), 0, content.Load<Texture2D>("textures/menu/lgbuy"), false));
 			} else {
-				menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos, 338), 5, content.Load<Texture2D>("textures/menu/lghigh"), false));
+				menuBlockList.Add(new mainMenuBlock(new Vector2(basePos, 338), 5, content.Load<Texture2D>("textures/menu/lghigh"), false));
 			}
 
-			menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos + blockWidth / 2, 338), 1, content.Load<Texture2D>("textures/menu/lghelp"), false));
-			menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos + blockWidth / 2 * 2, 338), 2, content.Load<Texture2D>("textures/menu/lgplay"), true));
-			menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos + blockWidth / 2 * 3, 338), 3, content.Load<Texture2D>("textures/menu/lgoptions"), false));
-			menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos + blockWidth / 2 * 4, 338), 4, content.Load<Texture2D>("textures/menu/lgexit"), false));
+			menuBlockList.Add(new mainMenuBlock(new Vector2(basePos + blockWidth / 2, 338), 1, content.Load<Texture2D>("textures/menu/lghelp"), false));
+			menuBlockList.Add(new mainMenuBlock(new Vector2(basePos + blockWidth / 2 * 2, 338), 2, content.Load<Texture2D>("textures/menu/lgplay"), true));
+			menuBlockList.Add(new mainMenuBlock(new Vector2(basePos + blockWidth / 2 * 3, 338), 3, content.Load<Texture2D>("textures/menu/lgoptions"), false));
+			menuBlockList.Add(new mainMenuBlock(new Vector2(basePos + blockWidth / 2 * 4, 338), 4, content.Load<Texture2D>("textures/menu/lgexit"), false));
 		}
 
 
@@ -143,7 +143,7 @@ namespace KollectivXbox360
 					if (movingSpeed + menuDistanceMoved > blockWidth / 2) {
 						movingSpeed = blockWidth / 2 - menuDistanceMoved;
 					}
-					foreach (bmainMenuBlock mb in menuBlockList) {
+					foreach (mainMenuBlock mb in menuBlockList) {
 						Vector2 tempPos = new Vector2(mb.blockPosition.X+(movingSpeed*menuMovingDirection), mb.blockPosition.Y); 
 						mb.blockPosition = new Vector2(tempPos.X,tempPos.Y); 
 
@@ -296,7 +296,7 @@ namespace KollectivXbox360
 				}
 			});
 
-			menuBlockList.Add(new bmainMenuBlock (new Vector2(basePos+blockWidth/2*5, 338), menuBlockList[indexToGrab].blockID, menuBlockList[indexToGrab].blockTexture, false));
+			menuBlockList.Add(new mainMenuBlock (new Vector2(basePos+blockWidth/2*5, 338), menuBlockList[indexToGrab].blockID, menuBlockList[indexToGrab].blockTexture, false));
 
 			menuBlockList[indexToShrink].blockScaling = true;
 			menuBlockList[indexToShrink].blockScalingDirection = -1;
@@ -323,7 +323,7 @@ namespace KollectivXbox360
 				}
 			});
 			if (indexToShrink > -1 && indexToGrow > -1 && indexToGrab > -1) {
-				menuBlockList.Add(new bmainMenuBlock(new Vector2(basePos - blockWidth / 2, 338), menuBlockList[indexToGrab].blockID, menuBlockList[indexToGrab].blockTexture, false));
+				menuBlockList.Add(new mainMenuBlock(new Vector2(basePos - blockWidth / 2, 338), menuBlockList[indexToGrab].blockID, menuBlockList[indexToGrab].blockTexture, false));
 
 				menuBlockList[indexToShrink].blockScaling = true;
 				menuBlockList[indexToShrink].blockScalingDirection = -1;
@@ -341,7 +341,7 @@ namespace KollectivXbox360
 			sb.Begin();
 			sb.Draw(experimentalMenuHeader, new Vector2(625, 140), Color.White);
 
-			foreach (bmainMenuBlock b in menuBlockList) {
+			foreach (mainMenuBlock b in menuBlockList) {
 				if (!b.blockScaling || b.blockScalingDirection != 1) {
 					sb.Draw(b.blockTexture,
 					new Vector2((int)b.blockPosition.X, (int)b.blockPosition.Y),
@@ -349,7 +349,7 @@ namespace KollectivXbox360
 				}
 			}
 
-			foreach (bmainMenuBlock b in menuBlockList) {
+			foreach (mainMenuBlock b in menuBlockList) {
 				if (b.blockScalingDirection == 1 || (b.blockScale >= .75f && b.blockScalingDirection == 0)) {
 					sb.Draw(b.blockTexture,
 				   new Vector2((int)b.blockPosition.X, (int)b.blockPosition.Y),
