@@ -70,7 +70,7 @@ namespace KollectivXbox360
         int comboAlpha = 255;
         float comboScale = 0.05f;        
         float comboRotation = 0.05f;
-        Vector2 mPosition = new Vector2(133, 72);
+        Vector2 backgroundPosition = new Vector2(133, 72);
         Vector2 where = Vector2.Zero;
         bool SelectionLineEnabled = false;
 
@@ -160,9 +160,9 @@ namespace KollectivXbox360
         public static Random rand = new Random();    
         public static Random NextRand = new Random();
         int[,] blockArray = new int[19,19];                
-        static int[,] Colors = new int[18,18];
-        static bool[,] Visited = new bool[18,18];
-        static bool[,] Match = new bool[18,18];
+        static int[,] Colors = new int[GridSize, GridSize];
+        static bool[,] Visited = new bool[GridSize, GridSize];
+        static bool[,] Match = new bool[GridSize, GridSize];
         static List<List<Point>> Matches = new List<List<Point>>();
         
         //Keyboard input
@@ -251,14 +251,7 @@ namespace KollectivXbox360
             TransitionOnTime = TimeSpan.FromSeconds(1.5);
             TransitionOffTime = TimeSpan.FromSeconds(0.5);
                         
-            if (ScreenManager.gameSettings.lineLocking == true)
-            {
-                lineLockingEnabled = true;
-            }
-            else
-            {
-                lineLockingEnabled = false;
-            }
+            lineLockingEnabled = ScreenManager.gameSettings.lineLocking;
             
             currentState = GameState.StateLoading;
 
@@ -338,16 +331,13 @@ namespace KollectivXbox360
 
             gameFont = content.Load<SpriteFont>("SpriteFonts/gamefont");
             scoreFontLarge = content.Load<SpriteFont>("SpriteFonts/scorefontlarge");
-            gameFont = content.Load<SpriteFont>("SpriteFonts/gamefont");
             gameMiramonte26 = content.Load<SpriteFont>("SpriteFonts/gameMiramonte26");
             gameStentiga54 = content.Load<SpriteFont>("SpriteFonts/gameStentiga54");
             gameMiramonte34 = content.Load<SpriteFont>("SpriteFonts/gameMiramonte34");
 
-            string gbg = "";
             for (int i = 0; i < 16; i++)
             {
-                gbg = "textures/game/backgrounds/background" + i.ToString();
-                gameBackgrounds[i] = content.Load<Texture2D>(gbg);
+                gameBackgrounds[i] = content.Load<Texture2D>("textures/game/backgrounds/background" + i.ToString());
             }
 
             Cursor = content.Load<Texture2D>("Textures/game/cursor");
@@ -633,7 +623,7 @@ namespace KollectivXbox360
                             IncreasePlayFieldSize();
 
                             //cluster bomb grows the play field and fills one of three preset patterns around it with random blocks
-                            int titLa = (int)RandomBetween(0, 3);                    
+                            int clusterPattern = (int)RandomBetween(0, 3);                    
 
                             Vector3 pPos = Vector3.Zero;
                             //Smoke over 3x3 block area
@@ -648,7 +638,7 @@ namespace KollectivXbox360
                                 }
                             } 
                         
-                            if (titLa == 0)
+                            if (clusterPattern == 0)
                             {
                                 if (x > 0 && x < 17 && y > 0 && y < 17)
                                 {
@@ -672,7 +662,7 @@ namespace KollectivXbox360
                                 }   
                             }
                             
-                            if (titLa == 1)
+                            if (clusterPattern == 1)
                             {
                                 if (x > 0 && x < 17 && y > 0 && y < 17)
                                 {
@@ -696,7 +686,7 @@ namespace KollectivXbox360
                                 }                               
                             }
                             
-                            if (titLa == 2)
+                            if (clusterPattern == 2)
                             {
                                 if (x > 0 && x < 17 && y > 0 && y < 17)
                                 {
@@ -921,7 +911,6 @@ namespace KollectivXbox360
                 _blocks--;
                 comboShatter++;
                 _totalMatches++;
-                Point pt = item[0];                
                 foreach (var point in item)
                 {
                     if (KollectivXbox360.ScreenManager.gameSettings.gameMode == 0)
@@ -1017,7 +1006,7 @@ namespace KollectivXbox360
 
                 if (KollectivXbox360.ScreenManager.gameSettings.gameMode == 0)
                 {
-                    _timer += (double)(5 * comboShatter);
+                    _timer += 5 * comboShatter;
                     if (_timer > 100)
                     {
                         _timer = 100;
@@ -1026,7 +1015,7 @@ namespace KollectivXbox360
 
                 if (KollectivXbox360.ScreenManager.gameSettings.gameMode == 1)
                 {
-                    _timer += (double)(5 * comboShatter);
+                    _timer += 5 * comboShatter;
                     if (_timer > 180)
                     {
                         _timer = 180;
@@ -1044,7 +1033,6 @@ namespace KollectivXbox360
         {
             foreach (var item in Matches)
             {
-                Point pt = item[0];               
                 foreach (var point in item)
                 {                   
                     blockArray[point.X, point.Y] = 100;
@@ -1061,11 +1049,11 @@ namespace KollectivXbox360
         {
             if (KollectivXbox360.ScreenManager.gameSettings.gameMode == 0)
             {
-                _timer = (double)MathHelper.Clamp((float)(60 + (3 * _level)), 0f, 99f);
+                _timer = MathHelper.Clamp(60 + (3 * _level), 0f, 99f);
             }
             else if (KollectivXbox360.ScreenManager.gameSettings.gameMode == 1)
             {
-                _timer = (double)180f;
+                _timer = 180f;
             }
 
             _totalMatches = 0;
@@ -1116,13 +1104,13 @@ namespace KollectivXbox360
         void AddNewBlock()
         {                       
             int blockType = (int)this.ScreenManager.RandomBetween(0, 100);
-            int bCheck = 105 - _level;
+            int specialBlockThreshold = 105 - _level;
            
-            bCheck = (int)MathHelper.Clamp((float)bCheck, 85f, 100f);
+            specialBlockThreshold = (int)MathHelper.Clamp(specialBlockThreshold, 85f, 100f);
 
             bool specialBlock = false;
 
-            if (blockType >= bCheck)
+            if (blockType >= specialBlockThreshold)
             {
                 specialBlock = true;
             }
@@ -1221,7 +1209,7 @@ namespace KollectivXbox360
             int BottomY = (TopY + playFieldSize - 1);            
 
             int tL, tR;
-            bool flagCheck = true;
+            bool borderEmpty = true;
 
             for (int x = LeftX; x <= RightX; x++)
             {
@@ -1230,7 +1218,7 @@ namespace KollectivXbox360
 
                 if (tL != 100 || tR != 100)
                 {
-                    flagCheck = false;
+                    borderEmpty = false;
                 }
             }
 
@@ -1241,11 +1229,11 @@ namespace KollectivXbox360
 
                 if (tL != 100 || tR != 100)
                 {
-                    flagCheck = false;
+                    borderEmpty = false;
                 }
             }
 
-            if (flagCheck == true)
+            if (borderEmpty == true)
             {
                 if (playFieldSize > 5)
                 {
@@ -1349,11 +1337,11 @@ namespace KollectivXbox360
             }
 
             int tx = ((GridSize - playFieldSize) / 2);
-            int tyX = tx + playFieldSize;
+            int txx = tx + playFieldSize;
             int ty = ((GridSize - playFieldSize) / 2);
             int tyy = ty + playFieldSize;
 
-            for (int x = tx; x < tyX; x++)
+            for (int x = tx; x < txx; x++)
             {
                 for (int y = ty; y < tyy; y++)
                 {
@@ -1531,17 +1519,13 @@ namespace KollectivXbox360
                 where.Y = pointsList[pointsPositionOne].Y;
 
                 pLineSelectionSystem.Emitter.PositionData.Position = new Vector3(where.X, where.Y, 0);
-                {
-                    pLineSelectionSystem.AddParticles(5);
-                }
+                pLineSelectionSystem.AddParticles(5);
 
                 where.X = pointsList[pointsPositionTwo].X;
                 where.Y = pointsList[pointsPositionTwo].Y;
 
                 pLineSelectionSystem.Emitter.PositionData.Position = new Vector3(where.X, where.Y, 0);
-                {
-                    pLineSelectionSystem.AddParticles(5);
-                }
+                pLineSelectionSystem.AddParticles(5);
             }
 
             if (SelectionLineEnabled == false && mouseDragXLock == true && lineLockingEnabled == true)
@@ -1554,26 +1538,26 @@ namespace KollectivXbox360
                 int startX = (int)playFieldPosition.X + (32 * (tx));
                 int endX = (int)playFieldPosition.X + (32 * txx) + 32;
                 int startY = (int)playFieldPosition.Y + (32 * (my));
-                int endY = (int)startY + 32;
+                int endY = startY + 32;
 
                 for (int x = startX; x < endX; x++)
                 {
-                    pointsList.Add(new Vector2((float)x, (float)startY));
+                    pointsList.Add(new Vector2(x, startY));
                 }
                 
                 for (int y = startY; y < endY; y++)
                 {
-                    pointsList.Add(new Vector2((float)endX, (float)y));
+                    pointsList.Add(new Vector2(endX, y));
                 }
 
                 for (int x = endX; x > startX; x--)
                 {
-                    pointsList.Add(new Vector2((float)x, (float)endY));
+                    pointsList.Add(new Vector2(x, endY));
                 }
                
                 for (int y = endY; y > startY; y--)
                 {
-                    pointsList.Add(new Vector2((float)startX, (float)y));
+                    pointsList.Add(new Vector2(startX, y));
                 }
 
                 pointsPositionOne = 0;
@@ -1595,22 +1579,22 @@ namespace KollectivXbox360
 
                 for (int x = startX; x < endX; x++)
                 {
-                    pointsList.Add(new Vector2((float)x, (float)startY));
+                    pointsList.Add(new Vector2(x, startY));
                 }
 
                 for (int y = startY; y < endY; y++)
                 {
-                    pointsList.Add(new Vector2((float)endX, (float)y));
+                    pointsList.Add(new Vector2(endX, y));
                 }
 
                 for (int x = endX; x > startX; x--)
                 {
-                    pointsList.Add(new Vector2((float)x, (float)endY));
+                    pointsList.Add(new Vector2(x, endY));
                 }
 
                 for (int y = endY; y > startY; y--)
                 {
-                    pointsList.Add(new Vector2((float)startX, (float)y));
+                    pointsList.Add(new Vector2(startX, y));
                 }
 
                 pointsPositionOne = 0;
@@ -1844,7 +1828,7 @@ namespace KollectivXbox360
 
                         setBackgroundImage();
 
-                        _timer -= (double)timeDelta;
+                        _timer -= timeDelta;
                         curLevelTimer = (int)_timer;
 
                         if (!KollectivXbox360.ScreenManager.gameSettings.gameMode.Equals(2))
@@ -1888,7 +1872,7 @@ namespace KollectivXbox360
                         }
                    
                         //**BLOCKS - Adds the blocks to the play area.
-                        _blocktimer -= (double)timeDelta;                        
+                        _blocktimer -= timeDelta;                        
 
                         if (_blocktimer <= 0.0)
                         {
@@ -1903,7 +1887,7 @@ namespace KollectivXbox360
                             }
                             else
                             {
-                                _blocktimer = 5.00 - ((double)_totalMatches * 0.35);
+                                _blocktimer = 5.00 - (_totalMatches * 0.35);
                                 if (_blocktimer < 1.2)
                                 {
                                     _blocktimer = 1.2;
@@ -2109,12 +2093,12 @@ namespace KollectivXbox360
 
                         //**KEEPS THE CURSOR WITHIN THE VIEW PORT**
                         if (mousePosition.X < 0) mousePosition.X = 0;
-                        if (mousePosition.X > ScreenManager.GraphicsDevice.PresentationParameters.BackBufferWidth - (int)(Cursor.Width)) mousePosition.X = ScreenManager.GraphicsDevice.PresentationParameters.BackBufferWidth - (int)(Cursor.Width);
+                        if (mousePosition.X > ScreenManager.GraphicsDevice.PresentationParameters.BackBufferWidth - Cursor.Width) mousePosition.X = ScreenManager.GraphicsDevice.PresentationParameters.BackBufferWidth - Cursor.Width;
                         if (mousePosition.Y < 0) mousePosition.Y = 0;
-                        if (mousePosition.Y > ScreenManager.GraphicsDevice.PresentationParameters.BackBufferHeight - (int)(Cursor.Height)) mousePosition.Y = ScreenManager.GraphicsDevice.PresentationParameters.BackBufferHeight - (int)(Cursor.Height);
+                        if (mousePosition.Y > ScreenManager.GraphicsDevice.PresentationParameters.BackBufferHeight - Cursor.Height) mousePosition.Y = ScreenManager.GraphicsDevice.PresentationParameters.BackBufferHeight - Cursor.Height;
                                             
-                       mousePosition.X = MathHelper.Clamp(mousePosition.X, 133, 133 + (32 * 18) - 1);
-                       mousePosition.Y = MathHelper.Clamp(mousePosition.Y, 72, 72 + (32 * 18) - 1);
+                       mousePosition.X = MathHelper.Clamp(mousePosition.X, playFieldPosition.X, playFieldPosition.X + (32 * GridSize) - 1);
+                       mousePosition.Y = MathHelper.Clamp(mousePosition.Y, playFieldPosition.Y, playFieldPosition.Y + (32 * GridSize) - 1);
 
                        float thumbX = GamePad.GetState((PlayerIndex)KollectivXbox360.ScreenManager.gameSettings.selPlayerIndex).ThumbSticks.Left.X;
                        float thumbY = GamePad.GetState((PlayerIndex)KollectivXbox360.ScreenManager.gameSettings.selPlayerIndex).ThumbSticks.Left.Y;
@@ -2160,12 +2144,12 @@ namespace KollectivXbox360
                         }
 
 
-                        if (mousePosition.X >= 133 && mousePosition.X <= 133 + (32 * 18) - 1)
+                        if (mousePosition.X >= playFieldPosition.X && mousePosition.X <= playFieldPosition.X + (32 * GridSize) - 1)
                         {
-                            if (mousePosition.Y >= 72 && mousePosition.Y <= 72 + (32 * 18) - 1)
+                            if (mousePosition.Y >= playFieldPosition.Y && mousePosition.Y <= playFieldPosition.Y + (32 * GridSize) - 1)
                             {
-                                msx = (int)mousePosition.X - 133;
-                                msy = (int)mousePosition.Y - 72;
+                                msx = (int)mousePosition.X - (int)playFieldPosition.X;
+                                msy = (int)mousePosition.Y - (int)playFieldPosition.Y;
 
                                 if ((msx % 32) > 28)
                                 {
@@ -2404,8 +2388,7 @@ namespace KollectivXbox360
                         cursorRotation += 6.27f * timeDelta;
                         if (cursorRotation > 6.27)
                         {
-                            float rt = cursorRotation -= 6.27f;
-                            cursorRotation = rt;
+                            cursorRotation -= 6.27f;
                         }
 
                         if (playFieldAlarm == true)
@@ -2413,8 +2396,7 @@ namespace KollectivXbox360
                             warningBlockAlarmRotation += 1.57f * timeDelta;
                             if (warningBlockAlarmRotation > 6.275)
                             {
-                                float rt = warningBlockAlarmRotation -= 6.27f;
-                                warningBlockAlarmRotation = rt;
+                                warningBlockAlarmRotation -= 6.27f;
                             }
                         }
 
@@ -2862,7 +2844,7 @@ namespace KollectivXbox360
                 spriteBatch.Draw(PlayFieldBorderAlarm, new Vector2(0, 0), new Color(255, 255, 255, 255));                
             }
 
-            spriteBatch.Draw(gameBackgrounds[currentBg], mPosition, new Color(Color.White, 160));
+            spriteBatch.Draw(gameBackgrounds[currentBg], backgroundPosition, new Color(Color.White, 160));
 
             if (playFieldAlarm == false)
             {
@@ -2888,7 +2870,6 @@ namespace KollectivXbox360
                         int endx = startx + playFieldSize - 1;
                         int starty = ((GridSize - playFieldSize) / 2);
                         int endy = starty + (playFieldSize - 1);
-                        Vector3 pPos = Vector3.Zero;
 
                         for (int x = startx; x < endx + 1; x++)
                         {
@@ -3303,19 +3284,18 @@ namespace KollectivXbox360
                         ScreenManager.GraphicsDevice.SetRenderTarget(bloomTarg);
                         ScreenManager.GraphicsDevice.Clear(Color.Black);
                         bloomatic.Parameters["mag"].SetValue(0.0069f);
-                        bloomatic.Parameters["alpha"].SetValue((float)(Math.Cos((double)0) * .5 + .5));
+                        bloomatic.Parameters["alpha"].SetValue((float)(Math.Cos(0) * .5 + .5));
                         bloomatic.Parameters["hirange"].SetValue(false);
 
                         spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque);
-                        EffectPass e = bloomatic.CurrentTechnique.Passes[0];
-                        e.Apply();
-                        spriteBatch.Draw(rTarg, new Rectangle(0, 0, 256, 256), new Rectangle(00, 00, 1280, 720), Color.White);
+                        bloomatic.CurrentTechnique.Passes[0].Apply();
+                        spriteBatch.Draw(rTarg, new Rectangle(0, 0, 256, 256), new Rectangle(0, 0, 1280, 720), Color.White);
                         spriteBatch.End();
 
                         ScreenManager.GraphicsDevice.SetRenderTarget(null);
 
                         spriteBatch.Begin();
-                        spriteBatch.Draw(rTarg, new Rectangle(0, 0, 1280, 720), new Rectangle(00, 00, 1280, 720), Color.White);
+                        spriteBatch.Draw(rTarg, new Rectangle(0, 0, 1280, 720), new Rectangle(0, 0, 1280, 720), Color.White);
                         spriteBatch.End();
 
                         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);

@@ -84,8 +84,8 @@ namespace KollectivXbox360
         private int px;
         private int py;
 
-        private int ta;
-        private int tb;
+        private int landingCell;
+        private int cellAhead;
 
         private int comboLabel;
         private int comboAlpha = 255;
@@ -105,7 +105,7 @@ namespace KollectivXbox360
         private int keyCounter = 0;
         private int keyDelay = 5;
 
-        Vector2 mPosition = new Vector2(133, 72);
+        Vector2 backgroundPosition = new Vector2(133, 72);
 
         private int _score = 0;
         private int _blocks = 0;
@@ -270,9 +270,9 @@ namespace KollectivXbox360
         private bool task2BlocksCleared = false;
         private bool task3BlocksCleared = false;
 
-        private float comboDelayCounter = 0f;
-        string[] task1 = new string[9];
-        string[] task2 = new string[9];
+        private float taskDelayCounter = 0f;
+        string[] taskTitleLine1 = new string[9];
+        string[] taskTitleLine2 = new string[9];
 
         private bool[] taskPopupShown = new bool[8];
 
@@ -292,14 +292,7 @@ namespace KollectivXbox360
             TransitionOnTime = TimeSpan.FromSeconds(1.5);
             TransitionOffTime = TimeSpan.FromSeconds(0.5);
 
-            if (ScreenManager.gameSettings.lineLocking)
-            {
-                lineLockingEnabled = true;
-            }
-            else
-            {
-                lineLockingEnabled = false;
-            }
+            lineLockingEnabled = ScreenManager.gameSettings.lineLocking;
 
             currentState = GameState.StateLoading;
         }
@@ -328,7 +321,7 @@ namespace KollectivXbox360
             this.task2BlocksCleared = false;
             this.task3BlocksCleared = false;
             this.tempPauseDelay = 0.85f;
-            this.comboDelayCounter = 0f;
+            this.taskDelayCounter = 0f;
 
             exitToMenu = false;
 
@@ -339,29 +332,29 @@ namespace KollectivXbox360
                 this.taskPopupShown[j] = false;
             }
 
-            this.task1[0] = "Cursor";
-            this.task2[0] = "Movement";
+            this.taskTitleLine1[0] = "Cursor";
+            this.taskTitleLine2[0] = "Movement";
 
-            this.task1[1] = "Slide";
-            this.task2[1] = "Blocks";
+            this.taskTitleLine1[1] = "Slide";
+            this.taskTitleLine2[1] = "Blocks";
 
-            this.task1[2] = "Match";
-            this.task2[2] = "Three";
+            this.taskTitleLine1[2] = "Match";
+            this.taskTitleLine2[2] = "Three";
 
-            this.task1[3] = "Combo";
-            this.task2[3] = "Slides";
+            this.taskTitleLine1[3] = "Combo";
+            this.taskTitleLine2[3] = "Slides";
 
-            this.task1[4] = "Playfield";
-            this.task2[4] = "Expansion";
+            this.taskTitleLine1[4] = "Playfield";
+            this.taskTitleLine2[4] = "Expansion";
 
-            this.task1[5] = "Playfield";
-            this.task2[5] = "Contraction";
+            this.taskTitleLine1[5] = "Playfield";
+            this.taskTitleLine2[5] = "Contraction";
 
-            this.task1[6] = "Special";
-            this.task2[6] = "Blocks";
+            this.taskTitleLine1[6] = "Special";
+            this.taskTitleLine2[6] = "Blocks";
 
-            this.task1[7] = "Thats";
-            this.task2[7] = "Everything!";
+            this.taskTitleLine1[7] = "Thats";
+            this.taskTitleLine2[7] = "Everything!";
 
 
             debugFont = this.content.Load<SpriteFont>("spritefonts/miramonte18");
@@ -428,16 +421,13 @@ namespace KollectivXbox360
             gameFont = content.Load<SpriteFont>("SpriteFonts/gamefont");
             scoreFontLarge = content.Load<SpriteFont>("SpriteFonts/scorefontlarge");
 
-            gameFont = content.Load<SpriteFont>("SpriteFonts/gamefont");
             gameMiramonte26 = content.Load<SpriteFont>("SpriteFonts/gameMiramonte26");
             gameStentiga54 = content.Load<SpriteFont>("SpriteFonts/gameStentiga54");
             gameMiramonte34 = content.Load<SpriteFont>("SpriteFonts/gameMiramonte34");
 
-            string background = "";
             for (int i = 0; i < 16; i++)
             {
-                background = "textures/game/backgrounds/background" + i;
-                gameBackgrounds[i] = content.Load<Texture2D>(background);
+                gameBackgrounds[i] = content.Load<Texture2D>("textures/game/backgrounds/background" + i);
             }
 
             Cursor = content.Load<Texture2D>("Textures/game/cursor");
@@ -789,12 +779,12 @@ namespace KollectivXbox360
 
         private void TaskFourAddBlock()
         {
-            int indexDir = 5;
+            int clr = 5;
             float v = 0.75f;
 
-            int ts = 4;
+            int row = 4;
 
-            this._blocklist.Add(new Block(new Vector2(this.playFieldPosition.X + (0f), this.playFieldPosition.Y + 32 * ts), v, 0f, indexDir));
+            this._blocklist.Add(new Block(new Vector2(this.playFieldPosition.X, this.playFieldPosition.Y + 32 * row), v, 0f, clr));
         }
 
         #endregion 
@@ -1287,8 +1277,6 @@ namespace KollectivXbox360
 
                 this._totalMatches++;
 
-                Point myPt = mtch[0];
-
                 foreach (Point Pt in mtch)
                 {
                     if (ScreenManager.gameSettings.gameMode == 0)
@@ -1456,7 +1444,6 @@ namespace KollectivXbox360
         {
             foreach (List<Point> mtch in Matches)
             {
-                Point myPt = mtch[0];
                 
                 foreach (Point Pt in mtch)
                 {
@@ -1547,15 +1534,15 @@ namespace KollectivXbox360
         /// </summary>
         private void AddNewBlock()
         {
-            int chnc = (int)this.ScreenManager.RandomBetween(0, 100);
-            int t = (105 - this._level);
+            int blockType = (int)this.ScreenManager.RandomBetween(0, 100);
+            int specialBlockThreshold = (105 - this._level);
 
-            t = (int)MathHelper.Clamp(t, 85, 100);
+            specialBlockThreshold = MathHelper.Clamp(specialBlockThreshold, 85, 100);
 
-            bool gby = false;
-            if (chnc >= t)
+            bool specialBlock = false;
+            if (blockType >= specialBlockThreshold)
             {
-                gby = true;
+                specialBlock = true;
             }
 
             int indexDir = NextRand.Next(3);
@@ -1600,25 +1587,25 @@ namespace KollectivXbox360
                 switch (indexDir)
                 {
                     case 0:
-                        if (!gby)
-                            this._blocklist.Add(new Block(new Vector2(this.playFieldPosition.X + (0f), this.playFieldPosition.Y + 32 * tx), v, 0f, clr));
+                        if (!specialBlock)
+                            this._blocklist.Add(new Block(new Vector2(this.playFieldPosition.X, this.playFieldPosition.Y + 32 * tx), v, 0f, clr));
                         else
-                            this._blocklist.Add(new Block(new Vector2(this.playFieldPosition.X + (0f), this.playFieldPosition.Y + 32 * tx), v, 0f, true));
+                            this._blocklist.Add(new Block(new Vector2(this.playFieldPosition.X, this.playFieldPosition.Y + 32 * tx), v, 0f, true));
                         break;
                     case 1:
-                        if (!gby)
-                            this._blocklist.Add(new Block(new Vector2(this.playFieldPosition.X + 32 * ts, this.playFieldPosition.Y + (0f)), 0f, v, clr));
+                        if (!specialBlock)
+                            this._blocklist.Add(new Block(new Vector2(this.playFieldPosition.X + 32 * ts, this.playFieldPosition.Y), 0f, v, clr));
                         else
-                            this._blocklist.Add(new Block(new Vector2(this.playFieldPosition.X + 32 * ts, this.playFieldPosition.Y + (0f)), 0f, v, true));
+                            this._blocklist.Add(new Block(new Vector2(this.playFieldPosition.X + 32 * ts, this.playFieldPosition.Y), 0f, v, true));
                         break;
                     case 2:
-                        if (!gby)
+                        if (!specialBlock)
                             this._blocklist.Add(new Block(new Vector2(this.playFieldPosition.X + (32 * (GridSize - 1)), this.playFieldPosition.Y + 32 * tx), -v, 0f, clr));
                         else
                             this._blocklist.Add(new Block(new Vector2(this.playFieldPosition.X + (32 * (GridSize - 1)), this.playFieldPosition.Y + 32 * tx), -v, 0f, true));
                         break;
                     case 3:
-                        if (!gby)
+                        if (!specialBlock)
                             this._blocklist.Add(new Block(new Vector2(this.playFieldPosition.X + 32 * ts, this.playFieldPosition.Y + (32 * (GridSize - 1))), 0f, -v, clr));
                         else
                             this._blocklist.Add(new Block(new Vector2(this.playFieldPosition.X + 32 * ts, this.playFieldPosition.Y + (32 * (GridSize - 1))), 0f, -v, true));
@@ -1951,7 +1938,7 @@ namespace KollectivXbox360
                 {
                     pointsList.Clear();
 
-                    int xPos = msy;
+                    int row = msy;
 
                     int bX = (GridSize - playFieldSize) / 2;
                     int eX = bX + playFieldSize - 1;
@@ -1959,7 +1946,7 @@ namespace KollectivXbox360
                     int bXX = (int)playFieldPosition.X + 32 * bX;
                     int eXX = (int)playFieldPosition.X + 32 * eX + 32;
 
-                    int yPos = (int)playFieldPosition.Y + 32 * xPos;
+                    int yPos = (int)playFieldPosition.Y + 32 * row;
                     int yyPos = yPos + 32;
 
                     for (int xT = bXX; xT < eXX; xT++)
@@ -2033,8 +2020,8 @@ namespace KollectivXbox360
 
         private void PlayBlockShatter()
         {
-            int ftst = (int)RandomBetween(0, 5f);
-            blockShatterPlaying = blockShatter[ftst].Play(ScreenManager.gameSettings.fxVolume, 0f, 0f);
+            int shatterIndex = (int)RandomBetween(0, 5f);
+            blockShatterPlaying = blockShatter[shatterIndex].Play(ScreenManager.gameSettings.fxVolume, 0f, 0f);
         }
 
         private void PlayGameTrack()
@@ -2177,16 +2164,16 @@ namespace KollectivXbox360
                             gameOverSoundPlaying = gameOverSound.Play(ScreenManager.gameSettings.voiceVolume, 0f, 0f);
                         }
 
-                        int gm = 0;
+                        int gameMode = 0;
 
                         if (ScreenManager.gameSettings.gameMode == 0)
-                            gm = 0;
+                            gameMode = 0;
 
                         if (ScreenManager.gameSettings.gameMode == 1)
-                            gm = 1;
+                            gameMode = 1;
 
                         if (ScreenManager.gameSettings.gameMode == 2)
-                            gm = 2;
+                            gameMode = 2;
 
                         gameOverDelay += (float)gameTime.ElapsedGameTime.TotalSeconds;
 
@@ -2203,7 +2190,7 @@ namespace KollectivXbox360
                             {
                                 this.ScreenManager.AddScreen(new BackgroundScreen(), (PlayerIndex)ScreenManager.gameSettings.selPlayerIndex);
                                 this.ScreenManager.AddScreen(new MainMenuScreen(), (PlayerIndex)ScreenManager.gameSettings.selPlayerIndex);
-                                this.ScreenManager.AddScreen(new HighScoresScreen(false, this._score, gm, true), (PlayerIndex)ScreenManager.gameSettings.selPlayerIndex);
+                                this.ScreenManager.AddScreen(new HighScoresScreen(false, this._score, gameMode, true), (PlayerIndex)ScreenManager.gameSettings.selPlayerIndex);
 
                                 this.ScreenManager.RemoveScreen(this);
                             }
@@ -2502,10 +2489,10 @@ namespace KollectivXbox360
                             }
                         }
 
-                        if (mousePosition.X >= 133f && mousePosition.X <= 708f && mousePosition.Y >= 72f && mousePosition.Y <= 647f)
+                        if (mousePosition.X >= playFieldPosition.X && mousePosition.X <= playFieldPosition.X + (32 * GridSize) - 1 && mousePosition.Y >= playFieldPosition.Y && mousePosition.Y <= playFieldPosition.Y + (32 * GridSize) - 1)
                         {
-                            msx = (int)mousePosition.X - 133;
-                            msy = (int)mousePosition.Y - 72;
+                            msx = (int)mousePosition.X - (int)playFieldPosition.X;
+                            msy = (int)mousePosition.Y - (int)playFieldPosition.Y;
 
                             if (msx % 32 > 28)
                                 msx = (msx / 32) + 1;
@@ -2603,7 +2590,7 @@ namespace KollectivXbox360
                                     eX = bX + (this.playFieldSize - 1);
 
                                     yP = (GridSize - this.playFieldSize) / 2;
-                                    int bXT = yP + (this.playFieldSize - 1);
+                                    int lastRow = yP + (this.playFieldSize - 1);
 
                                     int yPos = 0;
 
@@ -2616,7 +2603,7 @@ namespace KollectivXbox360
                                         yPos = msy;
                                     }
 
-                                    if (yPos >= yP && yPos <= bXT)
+                                    if (yPos >= yP && yPos <= lastRow)
                                     {
                                         if (this.currentTask == 1)
                                         {
@@ -2660,7 +2647,7 @@ namespace KollectivXbox360
                                     eX = bX + (this.playFieldSize - 1);
 
                                     yP = (GridSize - this.playFieldSize) / 2;
-                                    int bXT = yP + (this.playFieldSize - 1);
+                                    int lastRow = yP + (this.playFieldSize - 1);
 
                                     int yPos = 0;
 
@@ -2673,7 +2660,7 @@ namespace KollectivXbox360
                                         yPos = msy;
                                     }
 
-                                    if (yPos >= yP && yPos <= bXT)
+                                    if (yPos >= yP && yPos <= lastRow)
                                     {
                                         if (this.currentTask == 1)
                                         {
@@ -2717,7 +2704,7 @@ namespace KollectivXbox360
                                     eY = bY + (this.playFieldSize - 1);
 
                                     xP = (GridSize - this.playFieldSize) / 2;
-                                    int bYT = xP + (this.playFieldSize - 1);
+                                    int lastCol = xP + (this.playFieldSize - 1);
 
                                     int xPos = 0;
 
@@ -2730,7 +2717,7 @@ namespace KollectivXbox360
                                         xPos = msx;
                                     }
 
-                                    if (xPos >= xP && xPos <= bYT)
+                                    if (xPos >= xP && xPos <= lastCol)
                                     {
                                         if (this.currentTask == 1)
                                         {
@@ -2770,7 +2757,7 @@ namespace KollectivXbox360
                                     eY = bY + (this.playFieldSize - 1);
 
                                     xP = (GridSize - this.playFieldSize) / 2;
-                                    int bYT = xP + (this.playFieldSize - 1);
+                                    int lastCol = xP + (this.playFieldSize - 1);
 
                                     int xPos = 0;
 
@@ -2783,7 +2770,7 @@ namespace KollectivXbox360
                                         xPos = msx;
                                     }
 
-                                    if (xPos >= xP && xPos <= bYT)
+                                    if (xPos >= xP && xPos <= lastCol)
                                     {
                                         if (this.currentTask == 1)
                                         {
@@ -2897,7 +2884,7 @@ namespace KollectivXbox360
                             labelPlaying = false;
                         }
 
-                        this._blocklist.ToList().ForEach((Action<Block>)delegate(Block b)
+                        this._blocklist.ToList().ForEach(delegate(Block b)
                         {
                             bool killer = false;
 
@@ -2920,19 +2907,19 @@ namespace KollectivXbox360
 
                                 if (!killer)
                                 {
-                                    this.ta = this.blockArray[this.testx, this.testy];
-                                    this.tb = this.blockArray[this.testx + 1, this.testy];
+                                    this.landingCell = this.blockArray[this.testx, this.testy];
+                                    this.cellAhead = this.blockArray[this.testx + 1, this.testy];
 
                                     bool testplaced = false;
 
-                                    if (this.ta == 100 && this.tb != 100 && !testplaced)
+                                    if (this.landingCell == 100 && this.cellAhead != 100 && !testplaced)
                                     {
                                         this.blockArray[this.testx, this.testy] = b.GetBlockColor();
                                         this._blocklist.Remove(b);
                                         testplaced = true;
                                     }
 
-                                    if (this.ta == 0 && this.tb >= 1 && this.tb <= 99 && !testplaced)
+                                    if (this.landingCell == 0 && this.cellAhead >= 1 && this.cellAhead <= 99 && !testplaced)
                                     {
                                         this.blockArray[this.testx, this.testy] = b.GetBlockColor();
                                         this._blocklist.Remove(b);
@@ -2953,19 +2940,19 @@ namespace KollectivXbox360
 
                                 if (!killer)
                                 {
-                                    this.ta = this.blockArray[this.testx, this.testy];
-                                    this.tb = this.blockArray[this.testx, this.testy + 1];
+                                    this.landingCell = this.blockArray[this.testx, this.testy];
+                                    this.cellAhead = this.blockArray[this.testx, this.testy + 1];
 
                                     bool testplaced = false;
 
-                                    if (this.ta == 100 && this.tb != 100 && !testplaced)
+                                    if (this.landingCell == 100 && this.cellAhead != 100 && !testplaced)
                                     {
                                         this.blockArray[this.testx, this.testy] = b.GetBlockColor();
                                         this._blocklist.Remove(b);
                                         testplaced = true;
                                     }
 
-                                    if (this.ta == 0 && this.tb >= 1 && this.tb <= 99 && !testplaced)
+                                    if (this.landingCell == 0 && this.cellAhead >= 1 && this.cellAhead <= 99 && !testplaced)
                                     {
                                         this.blockArray[this.testx, this.testy] = b.GetBlockColor();
                                         this._blocklist.Remove(b);
@@ -2985,19 +2972,19 @@ namespace KollectivXbox360
 
                                 if (!killer)
                                 {
-                                    this.ta = this.blockArray[this.testx + 1, this.testy];
-                                    this.tb = this.blockArray[this.testx, this.testy];
+                                    this.landingCell = this.blockArray[this.testx + 1, this.testy];
+                                    this.cellAhead = this.blockArray[this.testx, this.testy];
 
                                     bool testplaced = false;
 
-                                    if (this.ta == 100 && this.tb != 100 && !testplaced)
+                                    if (this.landingCell == 100 && this.cellAhead != 100 && !testplaced)
                                     {
                                         this.blockArray[this.testx + 1, this.testy] = b.GetBlockColor();
                                         this._blocklist.Remove(b);
                                         testplaced = true;
                                     }
 
-                                    if (this.ta == 0 && this.tb >= 1 && this.tb <= 99 && !testplaced)
+                                    if (this.landingCell == 0 && this.cellAhead >= 1 && this.cellAhead <= 99 && !testplaced)
                                     {
                                         this.blockArray[this.testx + 1, this.testy] = b.GetBlockColor();
                                         this._blocklist.Remove(b);
@@ -3017,19 +3004,19 @@ namespace KollectivXbox360
 
                                 if (!killer)
                                 {
-                                    this.ta = this.blockArray[this.testx, this.testy + 1];
-                                    this.tb = this.blockArray[this.testx, this.testy];
+                                    this.landingCell = this.blockArray[this.testx, this.testy + 1];
+                                    this.cellAhead = this.blockArray[this.testx, this.testy];
 
                                     bool testplaced = false;
 
-                                    if (this.ta == 100 && this.tb != 100 && !testplaced)
+                                    if (this.landingCell == 100 && this.cellAhead != 100 && !testplaced)
                                     {
                                         this.blockArray[this.testx, this.testy + 1] = b.GetBlockColor();
                                         this._blocklist.Remove(b);
                                         testplaced = true;
                                     }
 
-                                    if (this.ta == 0 && this.tb >= 1 && this.tb <= 99 && !testplaced)
+                                    if (this.landingCell == 0 && this.cellAhead >= 1 && this.cellAhead <= 99 && !testplaced)
                                     {
                                         this.blockArray[this.testx, this.testy + 1] = b.GetBlockColor();
                                         this._blocklist.Remove(b);
@@ -3078,8 +3065,8 @@ namespace KollectivXbox360
                             mousePosition.Y = this.ScreenManager.GraphicsDevice.PresentationParameters.BackBufferHeight - Cursor.Height;
                         }
 
-                        msx = (int)MathHelper.Clamp(msx, 0, 17);
-                        msy = (int)MathHelper.Clamp(msy, 0, 17);
+                        msx = MathHelper.Clamp(msx, 0, GridSize - 1);
+                        msy = MathHelper.Clamp(msy, 0, GridSize - 1);
 
                         updateSelectionLine();
 
@@ -3087,8 +3074,7 @@ namespace KollectivXbox360
 
                         if (cursorRotation > 6.27)
                         {
-                            float dT = cursorRotation - 6.27f;
-                            cursorRotation = dT;
+                            cursorRotation -= 6.27f;
                         }
 
                         if (playFieldAlarm)
@@ -3097,8 +3083,7 @@ namespace KollectivXbox360
 
                             if (warningBlockAlarmRotation > 6.275)
                             {
-                                float dT = warningBlockAlarmRotation - 6.27f;
-                                warningBlockAlarmRotation = dT;
+                                warningBlockAlarmRotation -= 6.27f;
                             }
                         }
 
@@ -3193,12 +3178,12 @@ namespace KollectivXbox360
                             {
                                 if (this.task3BlocksCleared)
                                 {
-                                    this.comboDelayCounter += elapsedTime;
+                                    this.taskDelayCounter += elapsedTime;
 
-                                    if (this.comboDelayCounter > 2f)
+                                    if (this.taskDelayCounter > 2f)
                                     {
                                         this.task3StepCounter++;
-                                        this.comboDelayCounter = 0f;
+                                        this.taskDelayCounter = 0f;
                                     }
                                 }
                             }
@@ -3220,14 +3205,14 @@ namespace KollectivXbox360
                             if (this.task4StepCounter == 0)
                             {
                                 if (this.taskPopupShown[this.currentTask] &&
-                                     this.comboDelayCounter > 0.5f)
+                                     this.taskDelayCounter > 0.5f)
                                 {
                                     this.task4StepCounter++;
-                                    this.comboDelayCounter = 0f;
+                                    this.taskDelayCounter = 0f;
                                 }
                                 else
                                 {
-                                    this.comboDelayCounter += elapsedTime;
+                                    this.taskDelayCounter += elapsedTime;
                                 }
                             }
                             else if (this.task4StepCounter == 1)
@@ -3242,16 +3227,16 @@ namespace KollectivXbox360
                             {
                                 if (this.playFieldSize == 12)
                                 {
-                                    if (this.comboDelayCounter > 0.75f)
+                                    if (this.taskDelayCounter > 0.75f)
                                     {
                                         this.ScreenManager.AddScreen(new TutorialPopupScreen(41), (PlayerIndex)ScreenManager.gameSettings.selPlayerIndex);
 
                                         this.task4StepCounter++;
-                                        this.comboDelayCounter = 0f;
+                                        this.taskDelayCounter = 0f;
                                     }
                                     else
                                     {
-                                        this.comboDelayCounter += elapsedTime;
+                                        this.taskDelayCounter += elapsedTime;
                                     }
                                 }
                             }
@@ -3272,11 +3257,11 @@ namespace KollectivXbox360
                             {
                                 if (this.playFieldSize < 12)
                                 {
-                                    this.comboDelayCounter += elapsedTime;
+                                    this.taskDelayCounter += elapsedTime;
 
-                                    if (this.comboDelayCounter > 0.35f)
+                                    if (this.taskDelayCounter > 0.35f)
                                     {
-                                        this.comboDelayCounter = 0f;
+                                        this.taskDelayCounter = 0f;
                                         this.task5StepCounter++;
                                     }
                                 }
@@ -3295,12 +3280,12 @@ namespace KollectivXbox360
 
                         if (this.currentTask == 6)
                         {
-                            this.comboDelayCounter += elapsedTime;
+                            this.taskDelayCounter += elapsedTime;
 
-                            if (this.comboDelayCounter > 0.35f)
+                            if (this.taskDelayCounter > 0.35f)
                             {
                                 this.currentTask++;
-                                this.comboDelayCounter = 0f;
+                                this.taskDelayCounter = 0f;
                                 exitToMenu = false;
                             }
                         }
@@ -3314,9 +3299,9 @@ namespace KollectivXbox360
                                 configSaved = true;    
                             }
 
-                            this.comboDelayCounter += elapsedTime;
+                            this.taskDelayCounter += elapsedTime;
 
-                            if (this.comboDelayCounter > 0.25f)
+                            if (this.taskDelayCounter > 0.25f)
                             {
                                 if (exitToMenu)
                                 {
@@ -3406,9 +3391,9 @@ namespace KollectivXbox360
 
                             yP = (GridSize - this.playFieldSize) / 2 + (arrowPosition * -1);
 
-                            KeyboardState keyBoared = Keyboard.GetState();
+                            KeyboardState keyboard = Keyboard.GetState();
 
-                            if (keyBoared.IsKeyDown(Keys.Down))
+                            if (keyboard.IsKeyDown(Keys.Down))
                             {
                                 arrowPosition--;
 
@@ -3418,23 +3403,23 @@ namespace KollectivXbox360
                                 }
                             }
 
-                            keyBoared = Keyboard.GetState();
+                            keyboard = Keyboard.GetState();
 
-                            if (keyBoared.IsKeyDown(Keys.Up))
+                            if (keyboard.IsKeyDown(Keys.Up))
                             {
                                 arrowPosition++;
                             }
 
-                            keyBoared = Keyboard.GetState();
+                            keyboard = Keyboard.GetState();
 
-                            if (keyBoared.IsKeyDown(Keys.Left))
+                            if (keyboard.IsKeyDown(Keys.Left))
                             {
                                 moveBlocksLeft(bX, eX, yP);
                             }
 
-                            keyBoared = Keyboard.GetState();
+                            keyboard = Keyboard.GetState();
 
-                            if (keyBoared.IsKeyDown(Keys.Right))
+                            if (keyboard.IsKeyDown(Keys.Right))
                             {
                                 moveBlocksRight(bX, eX, yP);
                             }
@@ -3450,16 +3435,16 @@ namespace KollectivXbox360
                             bX = (GridSize - this.playFieldSize) / 2;
                             eX = bX + (this.playFieldSize - 1);
 
-                            KeyboardState keyBoared = Keyboard.GetState();
+                            KeyboardState keyboard = Keyboard.GetState();
 
-                            if (keyBoared.IsKeyDown(Keys.Left))
+                            if (keyboard.IsKeyDown(Keys.Left))
                             {
                                 arrowPosition--;
                             }
 
-                            keyBoared = Keyboard.GetState();
+                            keyboard = Keyboard.GetState();
 
-                            if (keyBoared.IsKeyDown(Keys.Right))
+                            if (keyboard.IsKeyDown(Keys.Right))
                             {
                                 arrowPosition++;
 
@@ -3469,9 +3454,9 @@ namespace KollectivXbox360
                                 }
                             }
 
-                            keyBoared = Keyboard.GetState();
+                            keyboard = Keyboard.GetState();
 
-                            if (keyBoared.IsKeyDown(Keys.Down))
+                            if (keyboard.IsKeyDown(Keys.Down))
                             {
                                 moveBlocksDown(xP, bX, eX);
                             }
@@ -3510,29 +3495,29 @@ namespace KollectivXbox360
 
             if (!playFieldAlarm)
             {
-                spriteBatch.Draw(PlayField, new Vector2(133f, 72f), new Color((byte)255, (byte)255, (byte)255, (byte)165));
+                spriteBatch.Draw(PlayField, playFieldPosition, new Color((byte)255, (byte)255, (byte)255, (byte)165));
                 spriteBatch.Draw(PlayFieldBorder, new Vector2(0f, 0f), new Color((byte)255, (byte)255, (byte)255, (byte)255));
             }
             else
             {
-                spriteBatch.Draw(PlayFieldAlarm, new Vector2(133f, 72f), new Color((byte)255, (byte)255, (byte)255, (byte)165));
+                spriteBatch.Draw(PlayFieldAlarm, playFieldPosition, new Color((byte)255, (byte)255, (byte)255, (byte)165));
                 spriteBatch.Draw(PlayFieldBorderAlarm, new Vector2(0f, 0f), new Color((byte)255, (byte)255, (byte)255, (byte)255));
             }
 
-            spriteBatch.Draw(this.gameBackgrounds[currentBg], mPosition, new Color(Color.White, 160));
+            spriteBatch.Draw(this.gameBackgrounds[currentBg], backgroundPosition, new Color(Color.White, 160));
 
             if (!playFieldAlarm)
             {
-                spriteBatch.Draw(PlayField, new Vector2(133f, 72f), new Color((byte)255, (byte)255, (byte)255, (byte)165));
+                spriteBatch.Draw(PlayField, playFieldPosition, new Color((byte)255, (byte)255, (byte)255, (byte)165));
             }
             else
             {
-                spriteBatch.Draw(PlayFieldAlarm, new Vector2(133f, 72f), new Color((byte)255, (byte)255, (byte)255, (byte)165));
+                spriteBatch.Draw(PlayFieldAlarm, playFieldPosition, new Color((byte)255, (byte)255, (byte)255, (byte)165));
             }
 
             spriteBatch.Draw(HUD, Vector2.Zero, Color.White);
 
-            int rtnot = (int)_timer;
+            int disTimer = (int)_timer;
 
             switch (currentState)
             {
@@ -3545,24 +3530,21 @@ namespace KollectivXbox360
                     eX = bX + playFieldSize - 1;
 
                     yP = (GridSize - this.playFieldSize) / 2;
-                    int bXT = yP + (playFieldSize - 1);
+                    int lastRow = yP + (playFieldSize - 1);
 
-                    Vector3 bmPos;
 
                     if (playFieldAlarm)
                     {
-                        bmPos = Vector3.Zero;
-
                         for (int x = bX; x < eX + 1; x++)
                         {
-                            for (int y = yP; y < bXT + 1; y++)
+                            for (int y = yP; y < lastRow + 1; y++)
                             {
                                 if (this.blockArray[x, y] != 100)
                                 {
                                     if (x == bX ||
                                         x == eX ||
                                         y == yP ||
-                                        y == bXT)
+                                        y == lastRow)
                                     {
                                         spriteBatch.Draw(warningBlock, new Vector2(this.playFieldPosition.X + 32 * x + 16, this.playFieldPosition.Y + 32 * y + 16), new Rectangle(0, 0, 32, 32), Color.White, this.warningBlockAlarmRotation, new Vector2(16f, 16f), 1.5f, SpriteEffects.None, 0.5f);
                                     }
@@ -3572,9 +3554,9 @@ namespace KollectivXbox360
                     }
 
                     #region Draw Blocks
-                    for (int x = 0; x <= 17; x++)
+                    for (int x = 0; x < GridSize; x++)
                     {
-                        for (int y = 0; y <= 17; y++)
+                        for (int y = 0; y < GridSize; y++)
                         {
                             this.DrawBlockPiece(this.blockArray[x, y], spriteBatch, x, y);
                         }
@@ -3598,7 +3580,7 @@ namespace KollectivXbox360
                         spriteBatch.DrawString(gameStentiga54, output, HUDPos, new Color((byte)202, (byte)82, (byte)82), 0.0f, HUDOrigin, 1f, SpriteEffects.None, 0.5f);
 
                         spriteBatch.DrawString(gameMiramonte26, "Time", new Vector2(938, 266), Color.Black);
-                        output = rtnot.ToString();
+                        output = disTimer.ToString();
                         HUDOrigin = gameMiramonte34.MeasureString(output) / 2;
                         HUDPos = new Vector2(935 + 35, 325);
 
@@ -3621,7 +3603,7 @@ namespace KollectivXbox360
                     if (ScreenManager.gameSettings.gameMode == 1)
                     {
                         spriteBatch.DrawString(gameMiramonte26, "Time", new Vector2(880, 163), Color.Black);
-                        output = rtnot.ToString();
+                        output = disTimer.ToString();
                         HUDOrigin = gameFont.MeasureString(output) / 2;
                         HUDPos = new Vector2(850 + 60, 235);
                         if (curLevelTimer <= 10)
@@ -3644,10 +3626,10 @@ namespace KollectivXbox360
                     eX = bX + playFieldSize - 1;
 
                     yP = (GridSize - this.playFieldSize) / 2;
-                    bXT = yP + (playFieldSize - 1);
+                    lastRow = yP + (playFieldSize - 1);
 
                     #region Draw Cursor Box
-                    if (msx >= bX && msx <= eX && msy >= yP && msy <= bXT)
+                    if (msx >= bX && msx <= eX && msy >= yP && msy <= lastRow)
                     {
                         spriteBatch.Draw(Box, new Vector2(this.playFieldPosition.X + 32 * msx, this.playFieldPosition.Y + 32 * msy), Color.White);
                     }
@@ -3681,8 +3663,6 @@ namespace KollectivXbox360
                         spriteBatch.Draw(kollectiv, HUDPos, new Rectangle(0, 0, kollectiv.Width, kollectiv.Height), new Color((byte)255, (byte)255, (byte)255, (byte)comboAlpha), comboRotation, HUDOrigin, comboScale, SpriteEffects.None, 0);
                     }
 
-                    int bo = (GridSize - this.playFieldSize) / 2;
-                    int bt = (GridSize - this.playFieldSize) / 2;
 
                     #endregion
                     break;
@@ -3693,9 +3673,9 @@ namespace KollectivXbox360
                     #region Draw the game in progress without the cursor, etc.
 
                     #region Draw Blocks
-                    for (int x = 0; x <= 17; x++)
+                    for (int x = 0; x < GridSize; x++)
                     {
-                        for (int y = 0; y <= 17; y++)
+                        for (int y = 0; y < GridSize; y++)
                         {
                             this.DrawBlockPiece(this.blockArray[x, y], spriteBatch, x, y);
                         }
@@ -3708,9 +3688,9 @@ namespace KollectivXbox360
                     #region level complete
 
                     #region Draw Blocks
-                    for (int x = 0; x <= 17; x++)
+                    for (int x = 0; x < GridSize; x++)
                     {
-                        for (int y = 0; y <= 17; y++)
+                        for (int y = 0; y < GridSize; y++)
                         {
                             this.DrawBlockPiece(this.blockArray[x, y], spriteBatch, x, y);
                         }
@@ -3734,7 +3714,7 @@ namespace KollectivXbox360
                         spriteBatch.DrawString(gameStentiga54, output, HUDPos, new Color((byte)202, (byte)82, (byte)82), 0.0f, HUDOrigin, 1f, SpriteEffects.None, 0.5f);
 
                         spriteBatch.DrawString(gameMiramonte26, "Time", new Vector2(938, 266), Color.Black);
-                        output = rtnot.ToString();
+                        output = disTimer.ToString();
                         HUDOrigin = gameMiramonte34.MeasureString(output) / 2;
                         HUDPos = new Vector2(935 + 35, 325);
 
@@ -3757,7 +3737,7 @@ namespace KollectivXbox360
                     if (ScreenManager.gameSettings.gameMode == 1)
                     {
                         spriteBatch.DrawString(gameMiramonte26, "Time", new Vector2(880, 163), Color.Black);
-                        output = rtnot.ToString();
+                        output = disTimer.ToString();
                         HUDOrigin = gameFont.MeasureString(output) / 2;
                         HUDPos = new Vector2(850 + 60, 235);
                         if (curLevelTimer <= 10)
@@ -3823,7 +3803,7 @@ namespace KollectivXbox360
                     if (ScreenManager.gameSettings.gameMode == 1)
                     {
                         spriteBatch.DrawString(gameMiramonte26, "Time", new Vector2(880, 163), Color.Black);
-                        output = rtnot.ToString();
+                        output = disTimer.ToString();
                         HUDOrigin = gameFont.MeasureString(output) / 2;
                         HUDPos = new Vector2(850 + 60, 235);
                         if (curLevelTimer <= 10)
@@ -3847,9 +3827,9 @@ namespace KollectivXbox360
                         #region Draw the game in progress.
 
                         #region Draw Blocks
-                        for (int x = 0; x <= 17; x++)
+                        for (int x = 0; x < GridSize; x++)
                         {
-                            for (int y = 0; y <= 17; y++)
+                            for (int y = 0; y < GridSize; y++)
                             {
                                 this.DrawBlockPiece(this.blockArray[x, y], spriteBatch, x, y);
                             }
@@ -3873,7 +3853,7 @@ namespace KollectivXbox360
                             spriteBatch.DrawString(gameStentiga54, output, HUDPos, new Color((byte)202, (byte)82, (byte)82), 0.0f, HUDOrigin, 1f, SpriteEffects.None, 0.5f);
 
                             spriteBatch.DrawString(gameMiramonte26, "Time", new Vector2(938, 266), Color.Black);
-                            output = rtnot.ToString();
+                            output = disTimer.ToString();
                             HUDOrigin = gameMiramonte34.MeasureString(output) / 2;
                             HUDPos = new Vector2(935 + 35, 325);
 
@@ -3896,7 +3876,7 @@ namespace KollectivXbox360
                         if (ScreenManager.gameSettings.gameMode == 1)
                         {
                             spriteBatch.DrawString(gameMiramonte26, "Time", new Vector2(880, 163), Color.Black);
-                            output = rtnot.ToString();
+                            output = disTimer.ToString();
                             HUDOrigin = gameFont.MeasureString(output) / 2;
                             HUDPos = new Vector2(850 + 60, 235);
                             if (curLevelTimer <= 10)
@@ -4011,13 +3991,13 @@ namespace KollectivXbox360
 
             if (currentState == GameState.Tutorial || currentState == GameState.TempPause)
             {
-                output = this.task1[this.currentTask];
+                output = this.taskTitleLine1[this.currentTask];
 
                 HUDOrigin = gameMiramonte26.MeasureString(output) / 2;
                 HUDPos = new Vector2(900 + 25, 88);
                 spriteBatch.DrawString(gameMiramonte26, output, HUDPos, new Color((byte)99, (byte)156, (byte)99), 0.0f, HUDOrigin, 1f, SpriteEffects.None, 0.5f);
 
-                output = this.task2[this.currentTask];
+                output = this.taskTitleLine2[this.currentTask];
 
                 HUDOrigin = gameMiramonte26.MeasureString(output) / 2;
                 HUDPos = new Vector2(900 + 10, 100 + 23);
@@ -4027,8 +4007,7 @@ namespace KollectivXbox360
 
                 spriteBatch.DrawString(gameMiramonte26, "Of", new Vector2(935 + 20, 261 + 5), Color.Black);
 
-                int dtt = this.currentTask + 1;
-                output = dtt.ToString();
+                output = (this.currentTask + 1).ToString();
                 HUDOrigin = gameStentiga54.MeasureString(output) / 2;
                 HUDPos = new Vector2(900 + 10, 223 + 12);
                 spriteBatch.DrawString(gameStentiga54, output, HUDPos, new Color((byte)202, (byte)82, (byte)82), 0.0f, HUDOrigin, 1f, SpriteEffects.None, 0.5f);
@@ -4044,20 +4023,19 @@ namespace KollectivXbox360
                     eX = bX + playFieldSize - 1;
 
                     yP = (GridSize - this.playFieldSize) / 2;
-                    int bXT = yP + (playFieldSize - 1);
+                    int lastRow = yP + (playFieldSize - 1);
 
-                    Vector3 bmPos = Vector3.Zero;
 
                     for (int x = bX; x < eX + 1; x++)
                     {
-                        for (int y = yP; y < bXT + 1; y++)
+                        for (int y = yP; y < lastRow + 1; y++)
                         {
                             if (this.blockArray[x, y] != 100)
                             {
                                 if (x == bX ||
                                     x == eX ||
                                     y == yP ||
-                                    y == bXT)
+                                    y == lastRow)
                                 {
                                     spriteBatch.Draw(warningBlock, new Vector2(this.playFieldPosition.X + 32 * x + 16, this.playFieldPosition.Y + 32 * y + 16), new Rectangle(0, 0, 32, 32), Color.White, this.warningBlockAlarmRotation, new Vector2(16f, 16f), 1.5f, SpriteEffects.None, 0.5f);
                                 }
@@ -4069,9 +4047,9 @@ namespace KollectivXbox360
 
                 if (currentTask > 0 && currentTask < 6)
                 {
-                    for (int x = 0; x <= 17; x++)
+                    for (int x = 0; x < GridSize; x++)
                     {
-                        for (int y = 0; y <= 17; y++)
+                        for (int y = 0; y < GridSize; y++)
                         {
                             this.DrawBlockPiece(this.blockArray[x, y], spriteBatch, x, y);
                         }
@@ -4089,9 +4067,9 @@ namespace KollectivXbox360
                     eX = bX + playFieldSize - 1;
 
                     yP = (GridSize - this.playFieldSize) / 2;
-                    int bXT = yP + (playFieldSize - 1);
+                    int lastRow = yP + (playFieldSize - 1);
 
-                    if (msx >= bX && msx <= eX && msy >= yP && msy <= bXT)
+                    if (msx >= bX && msx <= eX && msy >= yP && msy <= lastRow)
                     {
                         spriteBatch.Draw(Box, new Vector2(this.playFieldPosition.X + 32 * msx, this.playFieldPosition.Y + 32 * msy), Color.White);
                     }
