@@ -37,16 +37,15 @@ namespace KollectivXbox360
 			_blockPos = pos;
 			_blockVelocityX = xVel;
 			_blockVelocityY = yVel;
-			int blockPos = (int)GameplayScreen.RandomBetween(0, 100);
-			if (blockPos < 98)
+			int roll = (int)GameplayScreen.RandomBetween(0, 100);
+			if (roll < 98)
 			{
-				int isBomb = (int)GameplayScreen.RandomBetween(0, 4);
-				_blockColor = 10 + isBomb;
+				int bombType = (int)GameplayScreen.RandomBetween(0, 4);
+				_blockColor = 10 + bombType;
 			}
 			else
 			{
-				int isTorpedo = 14;
-				_blockColor = isTorpedo;
+				_blockColor = 14;
 			}
 			_blockAlive = true;
 		}

@@ -12,7 +12,7 @@ namespace KollectivXbox360
 		public Vector2 position;
 		Vector2 destination;
 		Vector2 velocity;
-		float timer;
+		float startDelay;
 		bool active;
 		float counter;
 		bool ignore;
@@ -25,7 +25,7 @@ namespace KollectivXbox360
 			position = pos;
 			destination = dest;
 			velocity = vel;
-			timer = delay;
+			startDelay = delay;
 			ignore = false;
 			active = false;
 			textureId = id;
@@ -63,7 +63,7 @@ namespace KollectivXbox360
 				if (!active)
 				{
 					counter += elapsed;
-					if (counter >= timer)
+					if (counter >= startDelay)
 					{
 						active = true;
 					}

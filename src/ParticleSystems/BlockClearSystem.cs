@@ -55,10 +55,10 @@ namespace DPSF.ParticleSystems
 		    cParticle.Position = this.Emitter.PositionData.Position;
 
 		    // Get a random velocity
-		    Vector3 vec1 = new Vector3(-200, -200, 0);
-		    Vector3 vec2 = new Vector3(200, -400, 0);
+		    Vector3 minVelocity = new Vector3(-200, -200, 0);
+		    Vector3 maxVelocity = new Vector3(200, -400, 0);
 
-		    cParticle.Velocity = DPSFHelper.RandomVectorBetweenTwoVectors(vec1, vec2);
+		    cParticle.Velocity = DPSFHelper.RandomVectorBetweenTwoVectors(minVelocity, maxVelocity);
 		    cParticle.Velocity = Vector3.Transform(cParticle.Velocity, this.Emitter.OrientationData.Orientation);
 
 		    // Set the particle's size
@@ -93,7 +93,7 @@ namespace DPSF.ParticleSystems
         public void UpdateParticleSystemFadeOutFast(float fElapsedTimeInSeconds)
         {
             int nParticlesPerSecond = (int)this.Emitter.ParticlesPerSecond;
-            nParticlesPerSecond = (int)MathHelper.Clamp(nParticlesPerSecond - 2, 0, short.MaxValue);
+            nParticlesPerSecond = MathHelper.Clamp(nParticlesPerSecond - 2, 0, short.MaxValue);
             this.Emitter.ParticlesPerSecond = nParticlesPerSecond;
         }
 

@@ -70,9 +70,9 @@ namespace DPSF.ParticleSystems
 
         public void UpdateParticleSystemFadeOutFast(float fElapsedTimeInSeconds)
         {
-            int iNumberToAdd = (int)Emitter.ParticlesPerSecond;
-            iNumberToAdd = (int)MathHelper.Clamp(iNumberToAdd - 2, 0, short.MaxValue);
-            Emitter.ParticlesPerSecond = iNumberToAdd;
+            int iParticlesPerSecond = (int)Emitter.ParticlesPerSecond;
+            iParticlesPerSecond = MathHelper.Clamp(iParticlesPerSecond - 2, 0, short.MaxValue);
+            Emitter.ParticlesPerSecond = iParticlesPerSecond;
         }
     }
 

@@ -92,7 +92,7 @@ namespace DPSF.ParticleSystems
         public void UpdateParticleSystemFadeOutFast(float fElapsedTimeInSeconds)
         {
             int iParticlesPerSec = (int)Emitter.ParticlesPerSecond;
-            iParticlesPerSec = (int)MathHelper.Clamp(iParticlesPerSec - 2, 0, 32767);
+            iParticlesPerSec = MathHelper.Clamp(iParticlesPerSec - 2, 0, short.MaxValue);
             Emitter.ParticlesPerSecond = iParticlesPerSec;
         }
     }// end class

@@ -111,12 +111,9 @@ namespace KollectivXbox360
             menuTrackInstance.IsLooped = true;
             menuTrackInstance.Volume = ScreenManager.gameSettings.musicVolume;
 
-            string s = "";
             for (int i = 1; i < 8; i++)
             {
-                s = "textures/game/block" + i;
-
-                blocks[i - 1] = content.Load<Texture2D>(s);
+                blocks[i - 1] = content.Load<Texture2D>("textures/game/block" + i);
 
             }
         }

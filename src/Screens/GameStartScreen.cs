@@ -18,7 +18,7 @@ namespace KollectivXbox360
         #region Fields
 
         ContentManager content;
-        Texture2D gamestartscreen;
+        Texture2D popupBackground;
         SpriteFont menuFont;
         Texture2D button_b;
         Texture2D button_a;
@@ -31,7 +31,7 @@ namespace KollectivXbox360
         int currentStep = -1;
         int currentOption = 0;
         int numOptions = 0;
-        int buttonPos = 0;
+        int buttonSlot = 0;
         bool showB = false;
         bool showA = false;
         bool showX = false;
@@ -46,7 +46,7 @@ namespace KollectivXbox360
         int menuOptionToFade = 0;
         string[] options = new string[5];
         string[] descr = new string[5];
-        Vector2 initialButtonPos = new Vector2(240f, 510f);
+        Vector2 buttonPosition = new Vector2(240f, 510f);
         Vector2 optionPosition = new Vector2(355f + 235f, 380);
         Vector2 oldOptionPosition = new Vector2(355f + 235f, 380);
         int optionAlpha = 255;
@@ -146,7 +146,7 @@ namespace KollectivXbox360
         {
             if (content == null)
                 content = new ContentManager(ScreenManager.Game.Services, "Content");
-            gamestartscreen = content.Load<Texture2D>("textures/backgrounds/optionsPopup");
+            popupBackground = content.Load<Texture2D>("textures/backgrounds/optionsPopup");
             menuFont = content.Load<SpriteFont>("spritefonts/miramonte20");
             titleFont = content.Load<SpriteFont>("spritefonts/gamemiramonte26");
             optionFont = content.Load<SpriteFont>("spritefonts/stentiga48");
@@ -208,8 +208,7 @@ namespace KollectivXbox360
                     File_Stream = File.OpenRead(filePath);
                     XmlSerializer ReadSerializer = new XmlSerializer(typeof(Gamesettings));
 
-                    Gamesettings retrieved = new Gamesettings();
-                    retrieved = (Gamesettings)ReadSerializer.Deserialize(File_Stream);
+                    Gamesettings retrieved = (Gamesettings)ReadSerializer.Deserialize(File_Stream);
                     File_Stream.Close();
                     ScreenManager.gameSettings.playedTutorialMode = retrieved.playedTutorialMode;
                 }
@@ -238,8 +237,8 @@ namespace KollectivXbox360
 
                 Gamesettings mySettings = new Gamesettings();
 
-                XmlSerializer XmlWriter = new XmlSerializer(typeof(Gamesettings));
-                XmlWriter.Serialize(File_Stream, mySettings);
+                XmlSerializer serializer = new XmlSerializer(typeof(Gamesettings));
+                serializer.Serialize(File_Stream, mySettings);
                 File_Stream.Close();
                 sc.Dispose();
             }
@@ -262,8 +261,8 @@ namespace KollectivXbox360
                 Gamesettings mySettings = new Gamesettings();
                 mySettings.playedTutorialMode = ScreenManager.gameSettings.playedTutorialMode;
  
-                XmlSerializer XmlWriter = new XmlSerializer(typeof(Gamesettings));
-                XmlWriter.Serialize(File_Stream, mySettings);
+                XmlSerializer serializer = new XmlSerializer(typeof(Gamesettings));
+                serializer.Serialize(File_Stream, mySettings);
                 File_Stream.Close();
                 sc.Dispose();
             }
@@ -305,8 +304,8 @@ namespace KollectivXbox360
                     oldOptionAlpha += (int)(-768 * elapsed);
                     oldOptionScale -= .025f;
                     optionScale += .015f;
-                    optionAlpha = (int)(MathHelper.Clamp((float)optionAlpha, 0f, 255f));
-                    oldOptionAlpha = (int)(MathHelper.Clamp((float)oldOptionAlpha, 0f, 255f));
+                    optionAlpha = (int)MathHelper.Clamp(optionAlpha, 0f, 255f);
+                    oldOptionAlpha = (int)MathHelper.Clamp(oldOptionAlpha, 0f, 255f);
                     optionScale = MathHelper.Clamp(optionScale, .35f, 1f);
                     oldOptionScale = MathHelper.Clamp(oldOptionScale, .35f, 1f);
                     if (movementElapsed >= .500f)
@@ -444,34 +443,34 @@ namespace KollectivXbox360
         #region Draw
         void UpdateButtonPositions()
         {
-            if (buttonPos == 0)
+            if (buttonSlot == 0)
             {
-                initialButtonPos.X = 240f;
-                initialButtonPos.Y = 510f;
+                buttonPosition.X = 240f;
+                buttonPosition.Y = 510f;
             }
-            if (buttonPos == 1)
+            if (buttonSlot == 1)
             {
-                initialButtonPos.X = 240f + 275f;
-                initialButtonPos.Y = 510f;
+                buttonPosition.X = 240f + 275f;
+                buttonPosition.Y = 510f;
             }
-            if (buttonPos == 2)
+            if (buttonSlot == 2)
             {
-                initialButtonPos.X = 240f;
-                initialButtonPos.Y = 510f + 70f;
+                buttonPosition.X = 240f;
+                buttonPosition.Y = 510f + 70f;
             }
-            if (buttonPos == 3)
+            if (buttonSlot == 3)
             {
-                initialButtonPos.X = 240f + 275f;
-                initialButtonPos.Y = 510f + 70f;
+                buttonPosition.X = 240f + 275f;
+                buttonPosition.Y = 510f + 70f;
             }
         }
         public override void Draw(GameTime gameTime)
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             spriteBatch.Begin();
-            buttonPos = 0;
+            buttonSlot = 0;
             UpdateButtonPositions();
-            spriteBatch.Draw(gamestartscreen, new Vector2(240f + 0f, 240f + 0f), Color.White);
+            spriteBatch.Draw(popupBackground, new Vector2(240f, 240f), Color.White);
             spriteBatch.DrawString(titleFont, headingTitle, new Vector2(252f, 252f), Color.Black);
             Vector2 offset = new Vector2(0, 0);
             if (menuMoving == true)
@@ -487,30 +486,30 @@ namespace KollectivXbox360
             {
                 if (showA == true)
                 {
-                    spriteBatch.Draw(button_a, initialButtonPos, Color.White);
-                    spriteBatch.DrawString(titleFont, textA, new Vector2(initialButtonPos.X + 60f, initialButtonPos.Y + 15f), Color.Black);
-                    buttonPos += 1;
+                    spriteBatch.Draw(button_a, buttonPosition, Color.White);
+                    spriteBatch.DrawString(titleFont, textA, new Vector2(buttonPosition.X + 60f, buttonPosition.Y + 15f), Color.Black);
+                    buttonSlot += 1;
                     UpdateButtonPositions();
                 }
                 if (showB == true)
                 {
-                    spriteBatch.Draw(button_b, initialButtonPos, Color.White);
-                    spriteBatch.DrawString(titleFont, textB, new Vector2(initialButtonPos.X + 60f, initialButtonPos.Y + 15f), Color.Black);
-                    buttonPos += 1;
+                    spriteBatch.Draw(button_b, buttonPosition, Color.White);
+                    spriteBatch.DrawString(titleFont, textB, new Vector2(buttonPosition.X + 60f, buttonPosition.Y + 15f), Color.Black);
+                    buttonSlot += 1;
                     UpdateButtonPositions();
                 }
                 if (showX == true)
                 {
-                    spriteBatch.Draw(button_x, initialButtonPos, Color.White);
-                    spriteBatch.DrawString(titleFont, textX, new Vector2(initialButtonPos.X + 60f, initialButtonPos.Y + 15f), Color.Black);
-                    buttonPos += 1;
+                    spriteBatch.Draw(button_x, buttonPosition, Color.White);
+                    spriteBatch.DrawString(titleFont, textX, new Vector2(buttonPosition.X + 60f, buttonPosition.Y + 15f), Color.Black);
+                    buttonSlot += 1;
                     UpdateButtonPositions();
                 }
                 if (showY == true)
                 {
-                    spriteBatch.Draw(button_y, initialButtonPos, Color.White);
-                    spriteBatch.DrawString(titleFont, textY, new Vector2(initialButtonPos.X + 60f, initialButtonPos.Y + 15f), Color.Black);
-                    buttonPos += 1;
+                    spriteBatch.Draw(button_y, buttonPosition, Color.White);
+                    spriteBatch.DrawString(titleFont, textY, new Vector2(buttonPosition.X + 60f, buttonPosition.Y + 15f), Color.Black);
+                    buttonSlot += 1;
                     UpdateButtonPositions();
                 }
 

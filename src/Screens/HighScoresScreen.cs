@@ -655,53 +655,46 @@ namespace KollectivXbox360
                                                             new Vector2(0, 22), 1, SpriteEffects.None, 0.5f);
                     }
 
-                    string mil = string.Format("{0:N0}", h.getScore());
+                    string scoreText = string.Format("{0:N0}", h.getScore());
                     linePos = new Vector2(635, y);
                     if (changeColor)
                     {
-                        spriteBatch.DrawString(scoresFont, mil, linePos, line1, 0,
+                        spriteBatch.DrawString(scoresFont, scoreText, linePos, line1, 0,
                                                            new Vector2(0, 22), 1, SpriteEffects.None, 0.5f);
                     }
                     else
                     {
-                        spriteBatch.DrawString(scoresFont, mil, linePos, line2, 0,
+                        spriteBatch.DrawString(scoresFont, scoreText, linePos, line2, 0,
                                                             new Vector2(0, 22), 1, SpriteEffects.None, 0.5f);
                     }
 
-                    string sort = "";
+                    string modeName = "";
                     switch (h.getMode())
                     {
                         case 0:
-                            sort = "Normal";
+                            modeName = "Normal";
                             break;
                         case 1:
-                            sort = "Timed";
+                            modeName = "Timed";
                             break;
                         case 2:
-                            sort = "Arcade";
+                            modeName = "Arcade";
                             break;
                     }
                     linePos = new Vector2(885, y);
                     if (changeColor)
                     {
-                        spriteBatch.DrawString(scoresFont, sort, linePos, line1, 0,
+                        spriteBatch.DrawString(scoresFont, modeName, linePos, line1, 0,
                                                            new Vector2(0, 22), 1, SpriteEffects.None, 0.5f);
                     }
                     else
                     {
-                        spriteBatch.DrawString(scoresFont, sort, linePos, line2, 0,
+                        spriteBatch.DrawString(scoresFont, modeName, linePos, line2, 0,
                                                             new Vector2(0, 22), 1, SpriteEffects.None, 0.5f);
                     }
 
 
-                    if (changeColor)
-                    {
-                        changeColor = !changeColor;
-                    }
-                    else
-                    {
-                        changeColor = !changeColor;
-                    }
+                    changeColor = !changeColor;
                 });
 
                 spriteBatch.Draw(ScreenManager.button_b, new Vector2(225, 550),
@@ -786,12 +779,12 @@ namespace KollectivXbox360
                                                     new Color(64, 64, 64), 0,
                                                     new Vector2(0, 0), 1, SpriteEffects.None, 0.5f);
 
-                string mil="";
-                mil += gamescore.ToString("###,###,###,###");
-                mil += " !";
+                string scoreText="";
+                scoreText += gamescore.ToString("###,###,###,###");
+                scoreText += " !";
 
-                spriteBatch.DrawString(scoreFontLarge, mil.ToString(),
-                                        new Vector2(940 - (int)scoreFontLarge.MeasureString(mil).X / 2, 135),
+                spriteBatch.DrawString(scoreFontLarge, scoreText,
+                                        new Vector2(940 - (int)scoreFontLarge.MeasureString(scoreText).X / 2, 135),
                                         Color.White, 0,
                                                     new Vector2(0, 0), 0.65f, SpriteEffects.None, 0.5f);
 

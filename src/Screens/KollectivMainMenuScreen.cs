@@ -87,7 +87,7 @@ namespace KollectivXbox360
                         curRot = MathHelper.Clamp(curRot, 0, 6.27f);
                         curScale = MathHelper.Clamp(curScale, 0.50f, 0.75f);
 
-                        curFade = (int)MathHelper.Clamp(curFade, 160, 255);
+                        curFade = MathHelper.Clamp(curFade, 160, 255);
 
                         if (curCounter >= 0.25f)
                         {
@@ -111,7 +111,7 @@ namespace KollectivXbox360
                         curRot = MathHelper.Clamp(curRot, 0, 6.27f);
                         curScale = MathHelper.Clamp(curScale, 0.50f, 0.75f);
 
-                        curFade = (int)MathHelper.Clamp(curFade, 160, 255);
+                        curFade = MathHelper.Clamp(curFade, 160, 255);
 
                         if (curCounter >= 0.25f)
                         {

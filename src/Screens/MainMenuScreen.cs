@@ -153,14 +153,13 @@ namespace KollectivXbox360
                 {
                     int distanceToMove = (int)(400 * deltaTime); //Move 400 units per second
 
-                    if (distanceToMove > 100 - menuDistanceMoved)
-                        distanceToMove = 100 - menuDistanceMoved;
+                    if (distanceToMove > blockWidth / 2 - menuDistanceMoved)
+                        distanceToMove = blockWidth / 2 - menuDistanceMoved;
 
                     //Move all of the latest blocks
                     foreach (mainMenuBlock b in menuBlockList)
                     {
-                        Vector2 newPos = new Vector2(b.blockPosition.X + distanceToMove * menuMovingDirection, b.blockPosition.Y);
-                        b.blockPosition = new Vector2(newPos.X, newPos.Y);
+                        b.blockPosition = new Vector2(b.blockPosition.X + distanceToMove * menuMovingDirection, b.blockPosition.Y);
 
                         if (b.blockScaling == true)
                         {
@@ -503,14 +502,13 @@ namespace KollectivXbox360
                     break;
             }
 
-            Vector2 textLocation = Vector2.Zero;
-            textLocation = menuFont.MeasureString(text) / 2;
+            Vector2 textOrigin = menuFont.MeasureString(text) / 2;
             spriteBatch.DrawString(menuFont, text, new Vector2(538, 470), Color.Black, 0,
-                new Vector2((int)textLocation.X, (int)textLocation.Y), 1.0f, SpriteEffects.None, 0);
+                new Vector2((int)textOrigin.X, (int)textOrigin.Y), 1.0f, SpriteEffects.None, 0);
 
-            textLocation = menuFont.MeasureString(text2) / 2;
+            textOrigin = menuFont.MeasureString(text2) / 2;
             spriteBatch.DrawString(menuFont, text2, new Vector2(538, 510), Color.Black, 0,
-                new Vector2((int)textLocation.X, (int)textLocation.Y), 1.0f, SpriteEffects.None, 0);
+                new Vector2((int)textOrigin.X, (int)textOrigin.Y), 1.0f, SpriteEffects.None, 0);
 
             spriteBatch.End();
         }

@@ -139,13 +139,12 @@ namespace KollectivXbox360
 				}
 
 				if (menuMoving) {
-					int movingSpeed = (int)(400 * dt);
-					if (movingSpeed + menuDistanceMoved > blockWidth / 2) {
-						movingSpeed = blockWidth / 2 - menuDistanceMoved;
+					int distanceToMove = (int)(400 * dt);
+					if (distanceToMove + menuDistanceMoved > blockWidth / 2) {
+						distanceToMove = blockWidth / 2 - menuDistanceMoved;
 					}
 					foreach (mainMenuBlock mb in menuBlockList) {
-						Vector2 tempPos = new Vector2(mb.blockPosition.X+(movingSpeed*menuMovingDirection), mb.blockPosition.Y); 
-						mb.blockPosition = new Vector2(tempPos.X,tempPos.Y); 
+						mb.blockPosition = new Vector2(mb.blockPosition.X+(distanceToMove*menuMovingDirection), mb.blockPosition.Y); 
 
 						if (mb.blockScaling) {
 							float tempscale = mb.blockScale;
@@ -181,7 +180,7 @@ namespace KollectivXbox360
 						}
 					}
 
-					menuDistanceMoved += movingSpeed;
+					menuDistanceMoved += distanceToMove;
 					if (menuDistanceMoved >= blockWidth / 2) {
 						menuBlockList.ToList().ForEach(b =>
 						{
@@ -358,11 +357,11 @@ namespace KollectivXbox360
 				}
 			}
 
-			sb.Draw(faderBlock, new Vector2((int)basePos - blockWidth / 2, 338), new Rectangle(0, 0, blockWidth, blockWidth), new Color(Color.White, TransitionAlpha), 0f, new Vector2(blockWidth / 2, blockWidth / 2), .5f, SpriteEffects.None, 1);
-			sb.Draw(faderBlock, new Vector2((int)basePos + blockWidth / 2 * 5, 338), new Rectangle(0, 0, blockWidth, blockWidth), new Color(Color.White, TransitionAlpha), 0f, new Vector2(blockWidth / 2, blockWidth / 2), .5f, SpriteEffects.FlipHorizontally, 1);
+			sb.Draw(faderBlock, new Vector2(basePos - blockWidth / 2, 338), new Rectangle(0, 0, blockWidth, blockWidth), new Color(Color.White, TransitionAlpha), 0f, new Vector2(blockWidth / 2, blockWidth / 2), .5f, SpriteEffects.None, 1);
+			sb.Draw(faderBlock, new Vector2(basePos + blockWidth / 2 * 5, 338), new Rectangle(0, 0, blockWidth, blockWidth), new Color(Color.White, TransitionAlpha), 0f, new Vector2(blockWidth / 2, blockWidth / 2), .5f, SpriteEffects.FlipHorizontally, 1);
 
 			sb.Draw(faderblock2, new Vector2(basePos, 338), new Rectangle(0, 0, blockWidth, blockWidth), new Color(Color.White, TransitionAlpha), 0f, new Vector2(blockWidth / 2, blockWidth / 2), .5f, SpriteEffects.None, 1);
-			sb.Draw(faderblock2, new Vector2((int)basePos + blockWidth / 2 * 4, 338), new Rectangle(0, 0, blockWidth, blockWidth), new Color(Color.White, TransitionAlpha), 0f, new Vector2(blockWidth / 2, blockWidth / 2), .5f, SpriteEffects.FlipHorizontally, 1);
+			sb.Draw(faderblock2, new Vector2(basePos + blockWidth / 2 * 4, 338), new Rectangle(0, 0, blockWidth, blockWidth), new Color(Color.White, TransitionAlpha), 0f, new Vector2(blockWidth / 2, blockWidth / 2), .5f, SpriteEffects.FlipHorizontally, 1);
 			
 			//this is the text changing based on menu selection
 			string menuSettingLine1 = "", menuSettingLine2 = "";
@@ -399,11 +398,10 @@ namespace KollectivXbox360
 				default:
 					break;
 			}
-			Vector2 vc = Vector2.Zero;
-			vc = menuFont.MeasureString(menuSettingLine1) / 2;
-			sb.DrawString(menuFont, menuSettingLine1, new Vector2(538, 470), Color.Black, 0, new Vector2((int)vc.X, (int)vc.Y), 1, SpriteEffects.None, 0);
-			vc = menuFont.MeasureString(menuSettingLine2) / 2;
-			sb.DrawString(menuFont, menuSettingLine2, new Vector2(538, 510), Color.Black, 0, new Vector2((int)vc.X, (int)vc.Y), 1, SpriteEffects.None, 0);
+			Vector2 textOrigin = menuFont.MeasureString(menuSettingLine1) / 2;
+			sb.DrawString(menuFont, menuSettingLine1, new Vector2(538, 470), Color.Black, 0, new Vector2((int)textOrigin.X, (int)textOrigin.Y), 1, SpriteEffects.None, 0);
+			textOrigin = menuFont.MeasureString(menuSettingLine2) / 2;
+			sb.DrawString(menuFont, menuSettingLine2, new Vector2(538, 510), Color.Black, 0, new Vector2((int)textOrigin.X, (int)textOrigin.Y), 1, SpriteEffects.None, 0);
 		
 			sb.End();
 

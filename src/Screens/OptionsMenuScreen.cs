@@ -242,7 +242,7 @@ namespace KollectivXbox360
             currentDifficulty = (currentDifficulty + 1) %
                                          difficulty.Length;
 
-            ScreenManager.gameSettings.gameDifficulty = (int)currentDifficulty;
+            ScreenManager.gameSettings.gameDifficulty = currentDifficulty;
 
             SetMenuEntryText();
         }

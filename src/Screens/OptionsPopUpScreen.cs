@@ -34,8 +34,8 @@ namespace KollectivXbox360
         #endregion
 
         #region Divider Button Position
-        Vector2 initialButtonPos = new Vector2(240, 510);
-        int buttonPos = 0;
+        Vector2 buttonPosition = new Vector2(240, 510);
+        int buttonSlot = 0;
         bool showB = false;
         bool showA = false;
         bool showX = false;
@@ -214,7 +214,6 @@ namespace KollectivXbox360
 
 		void GrabCurrentSettings()
 		{
-            int gameMode = ScreenManager.gameSettings.gameMode;
 
             if (curSelection == 1)
             { // slideSensitivity
@@ -372,10 +371,10 @@ namespace KollectivXbox360
                             oldOptionScale -= 0.025f;
                             optionScale += 0.015f;
 
-                            optionAlpha = (int)MathHelper.Clamp((float)optionAlpha, (float)0, 255);
-                            oldOptionAlpha = (int)MathHelper.Clamp((float)oldOptionAlpha, (float)0, 255);
-                            optionScale = (float)MathHelper.Clamp((float)optionScale, (float)0.35f, 1.0f);
-                            oldOptionScale = (float)MathHelper.Clamp((float)oldOptionScale, (float)0.35f, 1.0f);
+                            optionAlpha = (int)MathHelper.Clamp((float)optionAlpha, 0, 255);
+                            oldOptionAlpha = (int)MathHelper.Clamp((float)oldOptionAlpha, 0, 255);
+                            optionScale = MathHelper.Clamp(optionScale, 0.35f, 1.0f);
+                            oldOptionScale = MathHelper.Clamp(oldOptionScale, 0.35f, 1.0f);
 
                             if (movementElapsed >= 0.5f)
                             {
@@ -751,10 +750,10 @@ namespace KollectivXbox360
 		#region Draw
 		void UpdateButtonPositions()
 		{
-			if (buttonPos == 0) { initialButtonPos.X = 240; initialButtonPos.Y = 510; }
-			if (buttonPos == 1) { initialButtonPos.X = 515; initialButtonPos.Y = 510; }
-			if (buttonPos == 2) { initialButtonPos.X = 240; initialButtonPos.Y = 580; }
-			if (buttonPos == 3) { initialButtonPos.X = 515; initialButtonPos.Y = 580; }
+			if (buttonSlot == 0) { buttonPosition.X = 240; buttonPosition.Y = 510; }
+			if (buttonSlot == 1) { buttonPosition.X = 515; buttonPosition.Y = 510; }
+			if (buttonSlot == 2) { buttonPosition.X = 240; buttonPosition.Y = 580; }
+			if (buttonSlot == 3) { buttonPosition.X = 515; buttonPosition.Y = 580; }
 		}
 
 		public override void Draw(GameTime gameTime)
@@ -763,73 +762,73 @@ namespace KollectivXbox360
 
 			sb.Begin();
 
-			buttonPos = 0;
+			buttonSlot = 0;
 			UpdateButtonPositions();
 
 			sb.Draw(optionsBackground, new Vector2(240, 240), Color.White);
 			sb.DrawString(titleFont, headingTitle, new Vector2(252, 252), Color.Black);
 
-			Vector2 tempM = Vector2.Zero;
+			Vector2 textOrigin = Vector2.Zero;
 
             if (menuMoving)
             {
-                tempM = (optionFont.MeasureString(options[menuOptionToFade])) / 2;
+                textOrigin = (optionFont.MeasureString(options[menuOptionToFade])) / 2;
 
                 sb.DrawString(optionFont, options[menuOptionToFade], 
 					new Vector2((int)oldOptionPosition.X, (int)oldOptionPosition.Y),
 					new Color((byte)70, (byte)135, (byte)180, (byte)oldOptionAlpha),
                     0,
-                    tempM,
+                    textOrigin,
                     oldOptionScale, 
 					SpriteEffects.None, 1);
             }
 
-			tempM = (optionFont.MeasureString(options[currentOption])) / 2;
+			textOrigin = (optionFont.MeasureString(options[currentOption])) / 2;
 
 			sb.DrawString(optionFont, options[currentOption],
 				new Vector2((int)optionPosition.X, (int)optionPosition.Y),
                 new Color((byte)70, (byte)135, (byte)180, (byte)optionAlpha),
                 0,
-                tempM,
+                textOrigin,
                 optionScale,
                 SpriteEffects.None, 1);
 
-			tempM = (descrFont.MeasureString(descr[currentOption])) / 2;
+			textOrigin = (descrFont.MeasureString(descr[currentOption])) / 2;
 
 			sb.DrawString(descrFont, descr[currentOption],
 				new Vector2(605, 480), new Color(32, 32, 32), 0,
-                new Vector2((int)tempM.X, (int)tempM.Y), 1.0f,
+                new Vector2((int)textOrigin.X, (int)textOrigin.Y), 1.0f,
                 SpriteEffects.None, 1);
                 
 			if (IsActive)
 			{
 				if (showA)
 				{
-					sb.Draw(button_a, initialButtonPos, Color.White);
-					sb.DrawString(titleFont, textA, new Vector2(initialButtonPos.X + 60, initialButtonPos.Y + 15), Color.Black);
-					buttonPos++; UpdateButtonPositions();
+					sb.Draw(button_a, buttonPosition, Color.White);
+					sb.DrawString(titleFont, textA, new Vector2(buttonPosition.X + 60, buttonPosition.Y + 15), Color.Black);
+					buttonSlot++; UpdateButtonPositions();
 				}
 
 				if (showB)
 				{
-					sb.Draw(button_b, initialButtonPos, Color.White);
-					sb.DrawString(titleFont, textB, new Vector2(initialButtonPos.X + 60, initialButtonPos.Y + 15), Color.Black);
-					buttonPos++; UpdateButtonPositions();
+					sb.Draw(button_b, buttonPosition, Color.White);
+					sb.DrawString(titleFont, textB, new Vector2(buttonPosition.X + 60, buttonPosition.Y + 15), Color.Black);
+					buttonSlot++; UpdateButtonPositions();
 				}
 
 				if (showX)
 				{
-					sb.Draw(button_x, initialButtonPos, Color.White);
-					sb.DrawString(titleFont, textX, new Vector2(initialButtonPos.X + 60, initialButtonPos.Y + 15), Color.Black);
-					buttonPos++; UpdateButtonPositions();
+					sb.Draw(button_x, buttonPosition, Color.White);
+					sb.DrawString(titleFont, textX, new Vector2(buttonPosition.X + 60, buttonPosition.Y + 15), Color.Black);
+					buttonSlot++; UpdateButtonPositions();
 
 				}
 
 				if (showY)
 				{
-					sb.Draw(button_y, initialButtonPos, Color.White);
-					sb.DrawString(titleFont, textY, new Vector2(initialButtonPos.X + 60, initialButtonPos.Y + 15), Color.Black);
-					buttonPos++; UpdateButtonPositions();
+					sb.Draw(button_y, buttonPosition, Color.White);
+					sb.DrawString(titleFont, textY, new Vector2(buttonPosition.X + 60, buttonPosition.Y + 15), Color.Black);
+					buttonSlot++; UpdateButtonPositions();
 				}
             }
 

@@ -212,7 +212,7 @@ namespace KollectivXbox360
 
         public override void Draw(GameTime gameTime)
         {
-            SpriteBatch spriteBatch = ScreenManager.SpriteBatch; ;
+            SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             spriteBatch.Begin();
 
             if (drawBoxes)

@@ -151,15 +151,15 @@ namespace KollectivXbox360
             if (pass == 1)
             {
                 PlayerIndex player;
-                PlayerIndex? j = (PlayerIndex)ScreenManager.gameSettings.selPlayerIndex;
+                PlayerIndex? selPlayerIndex = (PlayerIndex)ScreenManager.gameSettings.selPlayerIndex;
 
                 if (id != 7)
                 {
-                    if (input.IsMenuCancel(j, out player))
+                    if (input.IsMenuCancel(selPlayerIndex, out player))
                     {
                         pass = 2;
                     }
-                    if (input.IsMenuSelect(j, out player))
+                    if (input.IsMenuSelect(selPlayerIndex, out player))
                     {
                         pass = 2;
                         return;
@@ -168,12 +168,12 @@ namespace KollectivXbox360
                 else if (id == 7)
                 {
                     //exit the screen to menu
-                    if (input.IsMenuCancel(j, out player))
+                    if (input.IsMenuCancel(selPlayerIndex, out player))
                     {
                         pass = 2;
                         TutorialGameplayScreen.exitToMenu = true;
                     }
-                    if (input.IsMenuSelect(j, out player))
+                    if (input.IsMenuSelect(selPlayerIndex, out player))
                     {
                         pass = 2;
                     }
@@ -190,14 +190,14 @@ namespace KollectivXbox360
         {
             //empty list for difference pieceSize situations
             pointsList.Clear();
-            int startRow = 7;
-            int endRow = (18 - playFieldSize) / 2;
-            int endPos = endRow + (playFieldSize - 1);
+            int line = 7;
+            int fieldStart = (18 - playFieldSize) / 2;
+            int fieldEnd = fieldStart + (playFieldSize - 1);
 
-            int startX = (int)playFieldPosition.X + (32 * startRow);
-            int startY = (int)playFieldPosition.Y + (32 * endRow);
+            int startX = (int)playFieldPosition.X + (32 * line);
+            int startY = (int)playFieldPosition.Y + (32 * fieldStart);
             int endX = startX + 32;
-            int endY = (int)playFieldPosition.Y + (32 * endPos) + 32;
+            int endY = (int)playFieldPosition.Y + (32 * fieldEnd) + 32;
 
             // set up the block clear sqaure around the playing field
             int xPos = startX;
@@ -226,7 +226,7 @@ namespace KollectivXbox360
             }
             // set up the point checks
             pointsPositionOne = 0;
-            pointsPositionTwo = (int)(pointsList.Count / 2);
+            pointsPositionTwo = pointsList.Count / 2;
             SelectionLineEnabled = true;
         }// end set up the selection line
 
@@ -239,14 +239,14 @@ namespace KollectivXbox360
         {
             //empty list for difference pieceSize situations
             pointsList.Clear();
-            int startRow = 8;
-            int endRow = (18 - playFieldSize) / 2;
-            int endPos = (endRow + playFieldSize) - 1;
+            int line = 8;
+            int fieldStart = (18 - playFieldSize) / 2;
+            int fieldEnd = (fieldStart + playFieldSize) - 1;
 
-            int startX = (int)playFieldPosition.X + (32 * endRow);
-            int endX = (int)playFieldPosition.X + (32 * endPos) + 32;
+            int startX = (int)playFieldPosition.X + (32 * fieldStart);
+            int endX = (int)playFieldPosition.X + (32 * fieldEnd) + 32;
 
-            int startY = (int)playFieldPosition.Y + (32 * startRow);
+            int startY = (int)playFieldPosition.Y + (32 * line);
             int endY = startY + 32;
 
             // set up the block clear sqaure around the playing field
@@ -280,7 +280,7 @@ namespace KollectivXbox360
             }
             // set up the point checks
             pointsPositionOne = 0;
-            pointsPositionTwo = (int)(pointsList.Count / 2);
+            pointsPositionTwo = pointsList.Count / 2;
             SelectionLineEnabled = true;
         }// end set selection line
 
@@ -293,14 +293,14 @@ namespace KollectivXbox360
         {
             //empty list for difference pieceSize situations
             pointsList.Clear();
-            int startRow = 4;
-            int endRow = (18 - playFieldSize) / 2;
-            int endPos = (endRow + playFieldSize) - 1;
+            int line = 4;
+            int fieldStart = (18 - playFieldSize) / 2;
+            int fieldEnd = (fieldStart + playFieldSize) - 1;
 
-            int startX = (int)playFieldPosition.X + (32 * endRow);
-            int endX = (int)playFieldPosition.X + (32 * endPos) + 32;
+            int startX = (int)playFieldPosition.X + (32 * fieldStart);
+            int endX = (int)playFieldPosition.X + (32 * fieldEnd) + 32;
 
-            int startY = (int)playFieldPosition.Y + (32 * startRow);
+            int startY = (int)playFieldPosition.Y + (32 * line);
             int endY = startY + 32;
 
             // set up the block clear sqaure around the playing field
@@ -334,7 +334,7 @@ namespace KollectivXbox360
             }
             // set up the point checks
             pointsPositionOne = 0;
-            pointsPositionTwo = (int)(pointsList.Count / 2);
+            pointsPositionTwo = pointsList.Count / 2;
             SelectionLineEnabled = true;
         }// end set selection line
 
