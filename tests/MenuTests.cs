@@ -1,4 +1,4 @@
-// The jobs of the front end (JOBS.md 1, 3, 8, 9, 11): the first screens, the main menu's
+// The front end: the first screens, the main menu's
 // carousel and quit question, help, options and buy, driven by the pad the screens read.
 using System;
 using System.Collections.Generic;
@@ -39,8 +39,8 @@ namespace Kollectiv.Tests
         public void TheGameOpensAt1280x720OnTheMenuBackgroundWithPressStartFlyingIn()
         {
             Assert.Equal(new[] { typeof(BackgroundScreen), typeof(StartScreen) }, game.FirstScreens);
-            PresentationParameters screen = game.Game.GraphicsDevice.PresentationParameters;
-            Assert.Equal(new Point(1280, 720), new Point(screen.BackBufferWidth, screen.BackBufferHeight));
+            PresentationParameters presentation = game.Game.GraphicsDevice.PresentationParameters;
+            Assert.Equal(new Point(1280, 720), new Point(presentation.BackBufferWidth, presentation.BackBufferHeight));
 
             List<Letters> letters = GameHarness.Get<List<Letters>>(game.Top<StartScreen>(), "letterList");
             Vector2[] before = letters.Select(l => l.GetPosition()).ToArray();

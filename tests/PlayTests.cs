@@ -1,4 +1,4 @@
-// The jobs of playing (JOBS.md 4, 5, 6, 7, 10): starting a game, matching, pausing, the tutorial
+// Playing: starting a game, matching, pausing, the tutorial
 // and the high scores after a full-version game. The play field reads the pad and keyboard
 // itself (GamePad.GetState, Keyboard.GetState), so a slide or the stick is the screen's own
 // method or field, reached through GameHarness.Call and Set.

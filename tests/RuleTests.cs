@@ -1,4 +1,4 @@
-// The rules the jobs rest on, in the gameplay: matching and clearing with the score, the
+// The rules of the gameplay: matching and clearing with the score, the
 // randomizer, the level and the play field size, and the trial limit. Each test drives the real
 // GameplayScreen on the game's ScreenManager; the grid and counters it keeps private are reached
 // by reflection.

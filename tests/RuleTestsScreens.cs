@@ -1,4 +1,4 @@
-// The rules the jobs rest on, outside the gameplay: the high-score list, the options' volume
+// The rules outside the gameplay: the high-score list, the options' volume
 // levels, and the config file. Each test drives the real screen on the game's ScreenManager
 // and the files it keeps in the storage folder.
 using System.Collections.Generic;

@@ -135,11 +135,11 @@ namespace KollectivXbox360
             Gamesettings settings = ScreenManager.gameSettings;
 
             if (i == 1)
-                return options[i] + ":  " + sensitivityNames[(int)MathHelper.Clamp(settings.slideSensitivity, 0, 2)];
+                return options[i] + ":  " + sensitivityNames[MathHelper.Clamp(settings.slideSensitivity, 0, 2)];
             if (i == 3)
                 return options[i] + ":  " + (settings.lineLocking ? "Enabled" : "Disabled");
             if (i == 4)
-                return options[i] + ":  " + speedNames[(int)MathHelper.Clamp(settings.cursorSpeed, 0, 2)];
+                return options[i] + ":  " + speedNames[MathHelper.Clamp(settings.cursorSpeed, 0, 2)];
 
             return options[i];
         }
@@ -170,9 +170,9 @@ namespace KollectivXbox360
                     entryPosition.Y += descrFont.LineSpacing + 8;
                 }
 
-                Vector2 tempM = descrFont.MeasureString(descr[currentOption]) / 2;
+                Vector2 descrOrigin = descrFont.MeasureString(descr[currentOption]) / 2;
                 spriteBatch.DrawString(descrFont, descr[currentOption], new Vector2(605, 480), new Color(32, 32, 32), 0,
-                    new Vector2((int)tempM.X, (int)tempM.Y), 1.0f, SpriteEffects.None, 0);
+                    new Vector2((int)descrOrigin.X, (int)descrOrigin.Y), 1.0f, SpriteEffects.None, 0);
             }
 
             if (IsActive)

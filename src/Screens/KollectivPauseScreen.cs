@@ -113,14 +113,14 @@ namespace KollectivXbox360
             Vector2 optionPosition = new Vector2(605, 340);
             for (int i = 0; i < options.Length; i++)
             {
-                Vector2 tempM = optionFont.MeasureString(options[i]) / 2;
+                Vector2 optionOrigin = optionFont.MeasureString(options[i]) / 2;
 
                 if (i == currentOption)
                     spriteBatch.DrawString(optionFont, options[i], optionPosition, new Color(70, 135, 180), 0,
-                        new Vector2((int)tempM.X, (int)tempM.Y), 0.8f, SpriteEffects.None, 0);
+                        new Vector2((int)optionOrigin.X, (int)optionOrigin.Y), 0.8f, SpriteEffects.None, 0);
                 else
                     spriteBatch.DrawString(optionFont, options[i], optionPosition, new Color(128, 128, 128), 0,
-                        new Vector2((int)tempM.X, (int)tempM.Y), 0.55f, SpriteEffects.None, 0);
+                        new Vector2((int)optionOrigin.X, (int)optionOrigin.Y), 0.55f, SpriteEffects.None, 0);
 
                 optionPosition.Y += 70;
             }

@@ -41,11 +41,7 @@ namespace KollectivXbox360
             foreach (GameScreen screen in screenManager.GetScreens())
                 screen.ExitScreen();
 
-            LoadingScreen loadingScreen = new LoadingScreen(screenManager,
-                                                            loadingIsSlow,
-                                                            screensToLoad);
-
-            screenManager.AddScreen(loadingScreen, controllingPlayer);
+            screenManager.AddScreen(new LoadingScreen(screenManager, loadingIsSlow, screensToLoad), controllingPlayer);
         }
 
         public override void Update(GameTime gameTime, bool otherScreenHasFocus,

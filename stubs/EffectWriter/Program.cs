@@ -1,5 +1,5 @@
 // Stands in for the effect compiler. MonoGame compiles .fx files with mgfxc, which needs Wine
-// on Linux, and these machines have none; so this program writes Effects/bloomatic, the
+// on Linux; so this program writes Effects/bloomatic, the
 // gameplay screens' pause blur, as an already compiled placeholder:
 //
 //   dotnet run --project stubs/EffectWriter -- src/Content/Effects/bloomatic.xnb
