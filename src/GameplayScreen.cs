@@ -425,6 +425,10 @@ namespace KollectivXbox360
                 comboSounds[i].Dispose();
             }
 
+            rTarg.Dispose();
+            bloomTarg.Dispose();
+            blurredPausePage.Dispose();
+
             pSystemManager.DestroyAllParticleSystems();
 
             content.Unload();
@@ -537,7 +541,7 @@ namespace KollectivXbox360
                             PlayBlockShatter();
                             blockArray[x, y] = 100;
                             //Random color selection for effects.
-                            int randomBlock = (int)RandomBetween(1, 7);                          
+                            int randomBlock = (int)RandomBetween(1, 8);                          
                             
                             if (KollectivXbox360.ScreenManager.gameSettings.blockVisualEffects == 0)
                             {
@@ -803,7 +807,7 @@ namespace KollectivXbox360
                 {
                     if (blockArray[i, j] == location)
                     {
-                        blockArray[i, j] = (int)RandomBetween(1, 7);
+                        blockArray[i, j] = (int)RandomBetween(1, 8);
                     }
                 }
             }
@@ -829,7 +833,7 @@ namespace KollectivXbox360
                 {
                     if (blockArray[i, j] > 0 && blockArray[i, j] < 8)
                     {
-                        blockArray[i, j] = (int)RandomBetween(1, 7);
+                        blockArray[i, j] = (int)RandomBetween(1, 8);
                     }
                 }
             }     
@@ -1115,7 +1119,7 @@ namespace KollectivXbox360
                 specialBlock = true;
             }
 
-            int randomPosition = NextRand.Next(3);
+            int randomPosition = NextRand.Next(4);
             int randomColor = NextRand.Next(7) + 1;
             float diff = 0;
 
@@ -1607,7 +1611,7 @@ namespace KollectivXbox360
         #region sounds
         void PlayBlockShatter()
         {
-            int i = (int)RandomBetween(0, 5);
+            int i = (int)RandomBetween(0, 6);
 
             blockShatterPlaying = blockShatter[i].Play(KollectivXbox360.ScreenManager.gameSettings.fxVolume, 0f, 0f);
         }
@@ -1618,7 +1622,7 @@ namespace KollectivXbox360
 
             do
             {
-                currentTrackPlaying = (int)RandomBetween(0, 4);                
+                currentTrackPlaying = (int)RandomBetween(0, 5);                
             }
             while (currentTrackPlaying == previousTrackPlaying);
 
@@ -2624,35 +2628,7 @@ namespace KollectivXbox360
                     case GameState.StatePausing:
 
                         //**BACKGROUND - Keeps track of the background the player is currently on
-                        if (_level < 10)
-                        {
-                            currentBg = _level - 1;
-                        }
-
-                        if (_level >= 10 && _level < 20)
-                        {
-                            currentBg = _level - 10;
-                        }
-
-                        if (_level >= 20 && _level < 30)
-                        {
-                            currentBg = _level - 20;
-                        }
-
-                        if (_level >= 30 && _level < 40)
-                        {
-                            currentBg = _level - 30;
-                        }
-
-                        if (_level >= 40 && _level < 50)
-                        {
-                            currentBg = _level - 40;
-                        }
-
-                        if (_level > 49)
-                        {
-                            currentBg = 0; //Makes the backgrounds loop if you get past 49
-                        }
+                        setBackgroundImage();
 
                         if (paused == false && pausePass == true)
                         {
@@ -2737,7 +2713,7 @@ namespace KollectivXbox360
                     ExitScreen();
                 }
             }
-            else
+            else if (currentState == GameState.StatePlaying)
             {
                 keyCounter--;
                 if (keyCounter <= 0)
@@ -2993,7 +2969,7 @@ namespace KollectivXbox360
                         spriteBatch.Draw(spectacular, HUDPos, new Rectangle(0, 0, spectacular.Width, spectacular.Height), new Color((byte)255, (byte)255, (byte)255, (byte)comboAlpha), comboRotation, HUDOrigin, comboScale, SpriteEffects.None, 0);
                     }
 
-                    if (comboShatter >= 5 || comboLabel == 5)
+                    if (comboShatter >= 5 || comboLabel >= 5)
                     {
                         HUDOrigin = new Vector2(kollectiv.Width / 2, kollectiv.Height / 2);
                         HUDPos = new Vector2(433, 370);
@@ -3269,7 +3245,7 @@ namespace KollectivXbox360
                             spriteBatch.Draw(spectacular, HUDPos, new Rectangle(0, 0, spectacular.Width, spectacular.Height), new Color((byte)255, (byte)255, (byte)255, (byte)comboAlpha), comboRotation, HUDOrigin, comboScale, SpriteEffects.None, 0);
                         }
 
-                        if (comboShatter >= 5 || comboLabel == 5)
+                        if (comboShatter >= 5 || comboLabel >= 5)
                         {
                             HUDOrigin = new Vector2(kollectiv.Width / 2, kollectiv.Height / 2);
                             HUDPos = new Vector2(300, 300);

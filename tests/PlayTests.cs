@@ -7,6 +7,7 @@ using System.Xml.Serialization;
 using KollectivXbox360;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using State = KollectivXbox360.GameplayScreen.GameState;
@@ -74,9 +75,13 @@ namespace Kollectiv.Tests
         public void StartPausesOnTheBlurredFieldResumePlaysOnAndQuitGoesToTheMainMenu()
         {
             GameplayScreen play = game.Play();
+            GameHarness.Set(play, "_level", 12);
+            game.Run(0);
+            Assert.Equal(11, GameHarness.Get<int>(play, "currentBg"));          // level 12 plays on the twelfth background
             game.Press(PlayerIndex.One, Buttons.Start);
             Assert.Equal(State.StatePausing, GameplayScreen.currentState);
             Assert.True(GameHarness.Get<bool>(play, "AlreadyBlurred"));
+            Assert.Equal(11, GameHarness.Get<int>(play, "currentBg"));          // and pauses on it
             Assert.IsType<KollectivPauseScreen>(game.TopScreen);
 
             game.Press(PlayerIndex.One, Buttons.A);                               // Resume Game
@@ -88,6 +93,8 @@ namespace Kollectiv.Tests
             game.Press(PlayerIndex.One, Buttons.A);                               // Quit to Main Menu
             game.RunUntil(() => game.TopScreen is MainMenuScreen);
             Assert.Null(game.Top<GameplayScreen>());
+            Assert.True(GameHarness.Get<RenderTarget2D>(play, "rTarg").IsDisposed);
+            Assert.True(GameHarness.Get<RenderTarget2D>(play, "bloomTarg").IsDisposed);
         }
 
         [Fact]

@@ -129,6 +129,93 @@ namespace Kollectiv.Tests
             Assert.Equal(before, grid.Cast<int>().ToArray());
         }
 
+        /// <summary>
+        /// Every roll is the highest that the asked range allows.
+        /// </summary>
+        class HighRolls : Random
+        {
+            public override int Next(int maxValue) { return maxValue - 1; }
+            public override double NextDouble() { return 0.9999; }
+        }
+
+        [Fact]
+        public void TheHighestRollsReachTheLastColourTheBottomSideAndTheFifthTrack()
+        {
+            Func<GameScreen>[] screens =
+            {
+                () => Play(1, State.Test),
+                () => { GameScreen tutorial = Rig.Alone(game, new TutorialGameplayScreen()); game.Run(0); return tutorial; },
+            };
+            foreach (Func<GameScreen> open in screens)
+            {
+                GameScreen screen = open();
+                Type type = screen.GetType();
+                type.GetField("rand").SetValue(null, new HighRolls());
+                type.GetField("NextRand").SetValue(null, new HighRolls());
+                try
+                {
+                    int[,] grid = GameHarness.Get<int[,]>(screen, "blockArray");
+                    Array.Clear(grid);
+                    for (int x = 7; x <= 10; x++)
+                        for (int y = 7; y <= 10; y++)
+                            grid[x, y] = (x + 2 * y) % 4 + 1;
+
+                    // the randomizer turns the commonest colour into colour 7, and a colour bomb clears colour 7
+                    GameHarness.Call(screen, "ChangeOnlyACertainColor");
+                    Assert.Contains(7, grid.Cast<int>());
+                    grid[10, 10] = 11;
+                    GameHarness.Call(screen, "CheckForNewlyDroppedBombs");
+                    Assert.DoesNotContain(7, grid.Cast<int>());
+
+                    // recolouring every block gives colour 7
+                    GameHarness.Call(screen, "ChangeAllBlockColors");
+                    Assert.Equal(new[] { 0, 7, Empty }, grid.Cast<int>().Distinct().OrderBy(v => v));
+
+                    // a new block comes in from the bottom, moving up
+                    var blocks = GameHarness.Get<System.Collections.Generic.List<Block>>(screen, "_blocklist");
+                    blocks.Clear();
+                    GameHarness.Call(screen, "AddNewBlock");
+                    Assert.True(blocks.Single().GetBlockVelocityY() < 0);
+
+                    // the fifth track plays
+                    GameHarness.Set(screen, "currentTrackPlaying", 0);
+                    GameHarness.Call(screen, "PlayGameTrack");
+                    Assert.Equal(4, GameHarness.Get<int>(screen, "currentTrackPlaying"));
+                }
+                finally
+                {
+                    type.GetField("rand").SetValue(null, new Random());
+                    type.GetField("NextRand").SetValue(null, new Random());
+                }
+            }
+        }
+
+        [Fact]
+        public void TheArrowKeysSlideARowOnlyWhileTheGameIsPlayed()
+        {
+            var keys = (System.Collections.Generic.List<Keys>)typeof(Keyboard)
+                .GetField("_keys", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            GameplayScreen play = Play(1, State.StateReady);
+            int[,] grid = Fill(play);
+            int[,] before = (int[,])grid.Clone();
+            GameHarness.Set(play, "arrowPosition", 0);                      // the top row
+            GameHarness.Set(play, "keyCounter", 0);
+            keys.Add(Keys.Left);
+            try
+            {
+                game.Run(0);
+                Assert.Equal(before, grid);
+                GameplayScreen.currentState = State.StatePlaying;
+                game.Run(0);
+                Assert.Equal(new[] { before[8, 7], before[9, 7], before[10, 7], before[7, 7] },
+                             new[] { grid[7, 7], grid[8, 7], grid[9, 7], grid[10, 7] });
+            }
+            finally
+            {
+                keys.Clear();
+            }
+        }
+
         [Fact]
         public void ClearingALevelAddsTheBonusAndTheNextLevelSetsFieldSizeBlocksAndTime()
         {

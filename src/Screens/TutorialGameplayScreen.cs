@@ -513,6 +513,10 @@ namespace KollectivXbox360
             for (int clr = 0; clr < 4; clr++)
                 comboSounds[clr].Dispose();
 
+            rTarg.Dispose();
+            bloomTarg.Dispose();
+            blurredPausePage.Dispose();
+
             pSystemManager.DestroyAllParticleSystems();
             content.Unload();
         }
@@ -889,7 +893,7 @@ namespace KollectivXbox360
                             this.PlayBlockShatter();
                             this.blockArray[x, y] = 100;
 
-                            int clr = (int)RandomBetween(1, 7);
+                            int clr = (int)RandomBetween(1, 8);
 
                             this.pBlockClearSystem.InitialProperties.StartColorMin = new Color(255, 255, 255);
                             this.pBlockClearSystem.InitialProperties.StartColorMax = new Color(255, 255, 255);
@@ -1134,7 +1138,7 @@ namespace KollectivXbox360
                 {
                     if (this.blockArray[x, y] == clrToKeep)
                     {
-                        this.blockArray[x, y] = (int)RandomBetween(1, 7);
+                        this.blockArray[x, y] = (int)RandomBetween(1, 8);
                     }
                 }
             }
@@ -1160,7 +1164,7 @@ namespace KollectivXbox360
                 {
                     if (this.blockArray[x, y] > 0 && this.blockArray[x, y] < 8)
                     {
-                        this.blockArray[x, y] = (int)RandomBetween(1, 7);
+                        this.blockArray[x, y] = (int)RandomBetween(1, 8);
                     }
                 }
             }
@@ -1545,7 +1549,7 @@ namespace KollectivXbox360
                 specialBlock = true;
             }
 
-            int indexDir = NextRand.Next(3);
+            int indexDir = NextRand.Next(4);
             int clr = NextRand.Next(7) + 1;
             float v = 0f;
 
@@ -2020,7 +2024,7 @@ namespace KollectivXbox360
 
         private void PlayBlockShatter()
         {
-            int shatterIndex = (int)RandomBetween(0, 5f);
+            int shatterIndex = (int)RandomBetween(0, 6f);
             blockShatterPlaying = blockShatter[shatterIndex].Play(ScreenManager.gameSettings.fxVolume, 0f, 0f);
         }
 
@@ -2030,7 +2034,7 @@ namespace KollectivXbox360
 
             do
             {
-                currentTrackPlaying = (int)RandomBetween(0, 4f);
+                currentTrackPlaying = (int)RandomBetween(0, 5f);
             }
             while (currentTrackPlaying == previousTrackPlaying);
 
@@ -2353,35 +2357,7 @@ namespace KollectivXbox360
                     #region Game Pause Processing (for screen swapping)
                     case GameState.StatePausing:
 
-                        if (_level < 10)
-                        {
-                            currentBg = _level - 1;
-                        }
-
-                        if (_level >= 10 && _level < 20)
-                        {
-                            currentBg = _level - 10;
-                        }
-
-                        if (_level >= 20 && _level < 30)
-                        {
-                            currentBg = _level - 20;
-                        }
-
-                        if (_level >= 30 && _level < 40)
-                        {
-                            currentBg = _level - 30;
-                        }
-
-                        if (_level >= 40 && _level < 50)
-                        {
-                            currentBg = _level - 40;
-                        }
-
-                        if (_level > 49)
-                        {
-                            currentBg = 0;
-                        }
+                        setBackgroundImage();
 
                         // this is scrappy, but it works.... hehe
                         if (!paused && pausePass)
@@ -3372,7 +3348,7 @@ namespace KollectivXbox360
                         this.ExitScreen();
                     }
                 }
-                else
+                else if (currentState == GameState.Tutorial)
                 {
                     keyCounter--;
 
@@ -3656,7 +3632,7 @@ namespace KollectivXbox360
                         spriteBatch.Draw(spectacular, HUDPos, new Rectangle(0, 0, spectacular.Width, spectacular.Height), new Color((byte)255, (byte)255, (byte)255, (byte)comboAlpha), comboRotation, HUDOrigin, comboScale, SpriteEffects.None, 0);
                     }
 
-                    if (comboShatter >= 5 || comboLabel == 5)
+                    if (comboShatter >= 5 || comboLabel >= 5)
                     {
                         HUDOrigin = new Vector2(kollectiv.Width / 2, kollectiv.Height / 2);
                         HUDPos = new Vector2(433f, 370f);
@@ -3933,7 +3909,7 @@ namespace KollectivXbox360
                             spriteBatch.Draw(spectacular, HUDPos, new Rectangle(0, 0, spectacular.Width, spectacular.Height), new Color((byte)255, (byte)255, (byte)255, (byte)comboAlpha), comboRotation, HUDOrigin, comboScale, SpriteEffects.None, 0);
                         }
 
-                        if (comboShatter >= 5 || comboLabel == 5)
+                        if (comboShatter >= 5 || comboLabel >= 5)
                         {
                             HUDOrigin = new Vector2(kollectiv.Width / 2, kollectiv.Height / 2);
                             HUDPos = new Vector2(300f, 300f);
@@ -4099,7 +4075,7 @@ namespace KollectivXbox360
                     spriteBatch.Draw(spectacular, HUDPos, new Rectangle(0, 0, spectacular.Width, spectacular.Height), new Color((byte)255, (byte)255, (byte)255, (byte)comboAlpha), comboRotation, HUDOrigin, comboScale, SpriteEffects.None, 0);
                 }
 
-                if (comboShatter >= 5 || comboLabel == 5)
+                if (comboShatter >= 5 || comboLabel >= 5)
                 {
                     HUDOrigin = new Vector2(kollectiv.Width / 2, kollectiv.Height / 2);
                     HUDPos = new Vector2(433f, 370f);
