@@ -67,6 +67,12 @@ namespace Kollectiv.Tests
             game.Press(PlayerIndex.One, Buttons.B);
             Assert.Null(game.Top<HighScoresScreen>());
             Assert.Equal(before, File.ReadAllText(ScoreFile));
+
+            // a list that cannot be read is let go of, so it can be written again
+            File.WriteAllText(ScoreFile, "<ArrayOfHighscore");
+            Rig.Alone(game, new HighScoresScreen());
+            game.Run(0);
+            using (File.Open(ScoreFile, FileMode.Truncate)) { }
         }
 
         static float Volume(int selection)
@@ -115,6 +121,13 @@ namespace Kollectiv.Tests
             game.Run(0.2);
             Assert.Equal(1.0f, ScreenManager.gameSettings.fxVolume);
 
+            // Y on Medium and then on Low within the second: after it, 1.0 is back, not Medium
+            game.Press(PlayerIndex.One, Buttons.Y);
+            game.Press(PlayerIndex.One, Buttons.DPadLeft);
+            game.Press(PlayerIndex.One, Buttons.Y);
+            game.Run(1.1);
+            Assert.Equal(1.0f, ScreenManager.gameSettings.fxVolume);
+
             // B while a level plays: the volume the popup opened with
             game.Press(PlayerIndex.One, Buttons.Y);
             game.Press(PlayerIndex.One, Buttons.B);
@@ -150,6 +163,13 @@ namespace Kollectiv.Tests
             start = Rig.Alone(game, new GameStartScreen());
             Assert.True(ScreenManager.gameSettings.playedTutorialMode);
             Assert.Equal(0, GameHarness.Get<int>(start, "currentStep"));
+
+            // a file that cannot be read: "do not show again" still saves the flag over it
+            File.WriteAllText(ConfigFile, "<Gamesettings");
+            ScreenManager.gameSettings = new Gamesettings();
+            Rig.Alone(game, new GameStartScreen());
+            game.Press(PlayerIndex.One, Buttons.Y);
+            Assert.True(Read<Gamesettings>(ConfigFile).playedTutorialMode);
 
             // in the trial the tutorial is offered all the same
             Guide.IsTrialMode = true;

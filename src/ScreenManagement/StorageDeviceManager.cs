@@ -18,9 +18,10 @@ namespace KollectivXbox360
     public class StorageDeviceManager
     {
         StorageDevice device;
+        bool askedAgain;
 
         /// <summary>
-        /// What to do when the player cancels the selector: nothing, ask again, or ask until a device is chosen.
+        /// What to do when the player cancels the selector: nothing, ask once more, or ask until a device is chosen.
         /// </summary>
         public StorageDeviceSelectorEventResponse SelectorCancelledResponse = StorageDeviceSelectorEventResponse.Force;
 
@@ -34,6 +35,7 @@ namespace KollectivXbox360
         /// </summary>
         public void PromptForDevice()
         {
+            askedAgain = false;
             Guide.BeginShowStorageDeviceSelector(DeviceSelected, null);
         }
 
@@ -41,8 +43,12 @@ namespace KollectivXbox360
         {
             device = Guide.EndShowStorageDeviceSelector(result);
 
-            if (device == null && SelectorCancelledResponse != StorageDeviceSelectorEventResponse.None)
-                PromptForDevice();
+            if (device == null && (SelectorCancelledResponse == StorageDeviceSelectorEventResponse.Force
+                || (SelectorCancelledResponse == StorageDeviceSelectorEventResponse.Prompt && !askedAgain)))
+            {
+                askedAgain = true;
+                Guide.BeginShowStorageDeviceSelector(DeviceSelected, null);
+            }
         }
     }
     #endregion

@@ -198,14 +198,12 @@ namespace KollectivXbox360
         {
             try
             {
-                StorageContainer sc = device.OpenContainer("Kollectiv360");
+                using StorageContainer sc = device.OpenContainer("Kollectiv360");
                 string filePath = Path.Combine(sc.Path, "Kollectiv360Config.ini");
                 if (File.Exists(filePath))
                 {
-                    System.IO.FileStream File_Stream;
-
                     // READ ONLY ACCESS REQUIRED IN XNA
-                    File_Stream = File.OpenRead(filePath);
+                    using System.IO.FileStream File_Stream = File.OpenRead(filePath);
                     XmlSerializer ReadSerializer = new XmlSerializer(typeof(Gamesettings));
 
                     Gamesettings retrieved = (Gamesettings)ReadSerializer.Deserialize(File_Stream);
@@ -227,7 +225,7 @@ namespace KollectivXbox360
         {
             try
             {
-                StorageContainer sc = device.OpenContainer("Kollectiv360");
+                using StorageContainer sc = device.OpenContainer("Kollectiv360");
                 string filePath = Path.Combine(sc.Path, "Kollectiv360Config.ini");
                 System.IO.FileStream File_Stream;
                 if (!File.Exists(filePath))
@@ -238,7 +236,8 @@ namespace KollectivXbox360
                 Gamesettings mySettings = new Gamesettings();
 
                 XmlSerializer serializer = new XmlSerializer(typeof(Gamesettings));
-                serializer.Serialize(File_Stream, mySettings);
+                using (File_Stream)
+                    serializer.Serialize(File_Stream, mySettings);
                 File_Stream.Close();
                 sc.Dispose();
             }
@@ -250,7 +249,7 @@ namespace KollectivXbox360
         {
             try
             {
-                StorageContainer sc = device.OpenContainer("Kollectiv360");
+                using StorageContainer sc = device.OpenContainer("Kollectiv360");
                 string filePath = Path.Combine(sc.Path, "Kollectiv360Config.ini");
                 System.IO.FileStream File_Stream;
                 if (!File.Exists(filePath))
@@ -262,7 +261,8 @@ namespace KollectivXbox360
                 mySettings.playedTutorialMode = ScreenManager.gameSettings.playedTutorialMode;
  
                 XmlSerializer serializer = new XmlSerializer(typeof(Gamesettings));
-                serializer.Serialize(File_Stream, mySettings);
+                using (File_Stream)
+                    serializer.Serialize(File_Stream, mySettings);
                 File_Stream.Close();
                 sc.Dispose();
             }

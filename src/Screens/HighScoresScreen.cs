@@ -196,7 +196,7 @@ namespace KollectivXbox360
 
             // get player name
             SignedInGamer gamerTag = Gamer.SignedInGamers[(PlayerIndex)ScreenManager.gameSettings.selPlayerIndex];
-            if (gamerTag != null)
+            if (gamerTag != null && gamerTag.Gamertag != "GUEST")
             {
                 signedInGamerTag = gamerTag.Gamertag;
             }
@@ -247,14 +247,14 @@ namespace KollectivXbox360
         {
             try
             {
-                StorageContainer container = device.OpenContainer("Kollectiv360");
+                using StorageContainer container = device.OpenContainer("Kollectiv360");
                 string filename = Path.Combine(container.Path, "Kollectiv360ScoreList.txt");
                 // Check to see whether the save exists.
 
                 if (File.Exists(filename))
                 {
                     // Open the file.
-                    FileStream fileStream = File.OpenRead(filename);
+                    using FileStream fileStream = File.OpenRead(filename);
 
                     // Read the data from the file.
                     XmlSerializer serializer = new XmlSerializer(typeof(List<highscore>));
@@ -291,7 +291,7 @@ namespace KollectivXbox360
         {
             try
             {
-                StorageContainer container = device.OpenContainer("Kollectiv360");
+                using StorageContainer container = device.OpenContainer("Kollectiv360");
                 string filename = Path.Combine(container.Path, "Kollectiv360ScoreList.txt");
 
                 // Check to see whether the save exists.
@@ -299,14 +299,14 @@ namespace KollectivXbox360
                 if (!File.Exists(filename))
                 {
                     // Create the file.
-                    FileStream fileStream = File.Open(filename, FileMode.Create);
+                    using FileStream fileStream = File.Open(filename, FileMode.Create);
                     XmlSerializer serializer = new XmlSerializer(typeof(List<highscore>));
                     serializer.Serialize(fileStream, scoreList);
                     fileStream.Close();
                 }
                 else
                 {
-                    FileStream fileStream = File.Open(filename, FileMode.Truncate);
+                    using FileStream fileStream = File.Open(filename, FileMode.Truncate);
                     XmlSerializer serializer = new XmlSerializer(typeof(List<highscore>));
                     serializer.Serialize(fileStream, scoreList);
                     fileStream.Close();

@@ -590,7 +590,8 @@ namespace KollectivXbox360
 
                 if (input.IsNewButtonPress(Buttons.Y, (PlayerIndex)myPlayerIndex, out playerIndex))
                 {
-                    oldVol = ScreenManager.gameSettings.fxVolume;
+                    if (!volRevert)
+                        oldVol = ScreenManager.gameSettings.fxVolume;
                     volTimer = 0.0f;
                     volControl = 0;
                     volRevert = true;
@@ -710,7 +711,8 @@ namespace KollectivXbox360
 
                 if (input.IsNewButtonPress(Buttons.Y, (PlayerIndex)myPlayerIndex, out playerIndex))
                 {
-                    oldVol = ScreenManager.gameSettings.voiceVolume;
+                    if (!volRevert)
+                        oldVol = ScreenManager.gameSettings.voiceVolume;
                     volTimer = 0.0f;
                     volControl = 2;
                     volRevert = true;
