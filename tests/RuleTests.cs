@@ -53,13 +53,13 @@ namespace Kollectiv.Tests
             return play;
         }
 
-        static int[,] Grid(GameplayScreen play) { return GameHarness.Get<int[,]>(play, "blockArray"); }
+        static int[,] Grid(GameScreen play) { return GameHarness.Get<int[,]>(play, "blockArray"); }
         static int Int(GameplayScreen play, string name) { return GameHarness.Get<int>(play, name); }
 
         /// <summary>
         /// Fills the 4x4 field (cells 7..10) with 16 blocks of colours 1-4, no two neighbours alike.
         /// </summary>
-        static int[,] Fill(GameplayScreen play)
+        static int[,] Fill(GameScreen play)
         {
             int[,] grid = Grid(play);
             for (int x = 7; x <= 10; x++)
@@ -154,11 +154,8 @@ namespace Kollectiv.Tests
                 type.GetField("NextRand").SetValue(null, new HighRolls());
                 try
                 {
-                    int[,] grid = GameHarness.Get<int[,]>(screen, "blockArray");
-                    Array.Clear(grid);
-                    for (int x = 7; x <= 10; x++)
-                        for (int y = 7; y <= 10; y++)
-                            grid[x, y] = (x + 2 * y) % 4 + 1;
+                    Array.Clear(Grid(screen));
+                    int[,] grid = Fill(screen);
 
                     // the randomizer turns the commonest colour into colour 7, and a colour bomb clears colour 7
                     GameHarness.Call(screen, "ChangeOnlyACertainColor");

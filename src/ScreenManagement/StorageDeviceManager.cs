@@ -35,7 +35,6 @@ namespace KollectivXbox360
         /// </summary>
         public void PromptForDevice()
         {
-            askedAgain = false;
             Guide.BeginShowStorageDeviceSelector(DeviceSelected, null);
         }
 
@@ -47,8 +46,10 @@ namespace KollectivXbox360
                 || (SelectorCancelledResponse == StorageDeviceSelectorEventResponse.Prompt && !askedAgain)))
             {
                 askedAgain = true;
-                Guide.BeginShowStorageDeviceSelector(DeviceSelected, null);
+                PromptForDevice();
             }
+            else
+                askedAgain = false;
         }
     }
     #endregion
